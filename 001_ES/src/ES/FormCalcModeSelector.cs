@@ -1,0 +1,389 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace ES
+{
+    /// <summary>
+    /// Lets the user choose, per song, which calculation to use and whether its "（SP）" variant is
+    /// included. Changes reach the Music objects only through the save button.
+    /// </summary>
+    public class FormCalcModeSelector : Form
+    {
+        // Fields
+        private ArrayList CheckButtonGroup = new ArrayList();
+        private IContainer components = null;
+        private ArrayList GroupPanel = new ArrayList();
+        private MainForm form1;
+        private Panel panel1;
+        private Button button1;
+        private Button button3;
+        private Button button2;
+        private Button button5;
+        private Button button4;
+        /// <summary>
+        /// RadioButtonGroup1 and RadioButtonGroup2 are filled in step, one pair per song row. The
+        /// click handlers rely on equal indexes referring to the same song.
+        /// </summary>
+        private ArrayList RadioButtonGroup1 = new ArrayList();
+        private ArrayList RadioButtonGroup2 = new ArrayList();
+
+        // Methods
+        public FormCalcModeSelector(MainForm Form1)
+        {
+            this.InitializeComponent();
+            this.form1 = Form1;
+        }
+
+        /// <summary>
+        /// Stacks one group box per call below the previous one. It lists that group's non-SP songs
+        /// as rows 0x1b pixels apart.
+        /// </summary>
+        public void AddGroupPanel(IdolGroup group)
+        {
+            GroupBox box = new GroupBox();
+            box.Name = "GroupBox" + group.GroupName;
+            box.Text = group.GroupName;
+            box.Parent = this.panel1;
+            int num = 0;
+            // 0x29 leaves room for the button row at the top of panel1.
+            if (this.GroupPanel.Count == 0)
+            {
+                box.Location = new Point(12, 0x29);
+            }
+            else
+            {
+                box.Location = new Point(12, ((GroupBox)this.GroupPanel[this.GroupPanel.Count - 1]).Location.Y + ((GroupBox)this.GroupPanel[this.GroupPanel.Count - 1]).Height + 6);
+            }
+            box.Width = this.panel1.Width - 0x18;
+            Panel panel = new Panel();
+            panel.Parent = box;
+            panel.Dock = DockStyle.Fill;
+            panel.AutoScroll = true;
+            for (int i = 0; i < this.form1.MusicList.Count; i++)
+            {
+                Music music = (Music)this.form1.MusicList[i];
+                // SP variants get no row of their own. They are controlled by the checkbox on the
+                // base song's row.
+                if ((music.Group1 == group.GroupName) && !music.MusicName.Contains("（SP）"))
+                {
+                    Panel panel2 = new Panel();
+                    panel2.Parent = panel;
+                    panel2.Height = 0x18;
+                    panel2.Width = 950;
+                    panel2.Location = new Point(3, (num * 0x1b) + 3);
+                    Label label = new Label();
+                    label.Text = music.MusicName;
+                    label.AutoSize = true;
+                    label.Parent = panel2;
+                    label.Location = new Point(10, 5);
+                    RadioButton button = new RadioButton();
+                    button.Text = "使用字母的计算";
+                    // An empty chart overrides the auto-detect note and disables the option.
+                    if (music.isMusicDetailAutoDetect)
+                    {
+                        button.Text += "(本曲为自动录铺)";
+                    }
+                    if (music.MusicDetail == "")
+                    {
+                        button.Text = "使用字母的计算(本曲无数据)";
+                        button.Enabled = false;
+                    }
+                    button.Name = "RadioButton1" + music.MusicName;
+                    button.Parent = panel2;
+                    button.Location = new Point(0xfa, 3);
+                    button.AutoSize = true;
+                    this.RadioButtonGroup1.Add(button);
+                    RadioButton button2 = new RadioButton();
+                    button2.Text = "使用小桃的计算";
+                    if (music.LiMusicDetailStatus == 0)
+                    {
+                        button2.Text += "(本曲无数据)";
+                        button2.Enabled = false;
+                    }
+                    if (music.LiMusicDetailStatus == 1)
+                    {
+                        button2.Text += "(本曲缺部分数据)";
+                    }
+                    button2.Name = "RadioButton2" + music.MusicName;
+                    button2.Parent = panel2;
+                    button2.Location = new Point(0x226, 3);
+                    button2.AutoSize = true;
+                    this.RadioButtonGroup2.Add(button2);
+                    // The saved preference is honoured only if its option is enabled. Otherwise
+                    // the other option is checked, so each row always has one selection, even if
+                    // both are disabled.
+                    if (music.MultiCalcModeUseZimu)
+                    {
+                        if (button.Enabled)
+                        {
+                            button.Checked = true;
+                        }
+                        else
+                        {
+                            button2.Checked = true;
+                        }
+                    }
+                    else if (button2.Enabled)
+                    {
+                        button2.Checked = true;
+                    }
+                    else
+                    {
+                        button.Checked = true;
+                    }
+                    bool flag = false;
+                    for (int j = 0; j < this.form1.MusicList.Count; j++)
+                    {
+                        // A song has an SP variant if any listed name contains both this name and
+                        // "（SP）".
+                        if (((Music)this.form1.MusicList[j]).MusicName.Contains(music.MusicName) && ((Music)this.form1.MusicList[j]).MusicName.Contains("（SP）"))
+                        {
+                            flag = true;
+                            break;
+                        }
+                    }
+                    if (flag)
+                    {
+                        CheckBox item = new CheckBox();
+                        item.Text = "本曲计算时，同时计算SP难度";
+                        item.Name = "CheckBox" + music.MusicName;
+                        item.Parent = panel2;
+                        item.Location = new Point(800, 3);
+                        item.AutoSize = true;
+                        this.CheckButtonGroup.Add(item);
+                        if (music.CalcSP)
+                        {
+                            item.Checked = true;
+                        }
+                    }
+                    num++;
+                }
+            }
+            // The height fits all rows plus padding and the group box caption. With zero songs,
+            // the box is still 29 pixels tall.
+            box.Height = (((num * 0x1b) + 3) + 20) + 6;
+            this.GroupPanel.Add(box);
+        }
+
+        /// <summary>
+        /// Prefers the first calculation per row, falling back to the second. Rows where both are
+        /// disabled are left unchanged.
+        /// </summary>
+        private void button1_Click(object sender, EventArgs e)
+        {
+            for (int i = 0; i < this.RadioButtonGroup1.Count; i++)
+            {
+                RadioButton button = (RadioButton)this.RadioButtonGroup1[i];
+                RadioButton button2 = (RadioButton)this.RadioButtonGroup2[i];
+                if (button.Enabled)
+                {
+                    button.Checked = true;
+                }
+                else if (button2.Enabled)
+                {
+                    button2.Checked = true;
+                }
+            }
+        }
+
+        private void button2_Click(object sender, EventArgs e)
+        {
+            for (int i = 0; i < this.RadioButtonGroup2.Count; i++)
+            {
+                RadioButton button = (RadioButton)this.RadioButtonGroup1[i];
+                RadioButton button2 = (RadioButton)this.RadioButtonGroup2[i];
+                if (button2.Enabled)
+                {
+                    button2.Checked = true;
+                }
+                else if (button.Enabled)
+                {
+                    button.Checked = true;
+                }
+            }
+        }
+
+        private void button3_Click(object sender, EventArgs e)
+        {
+            for (int i = 0; i < this.RadioButtonGroup2.Count; i++)
+            {
+                RadioButton radioButton1 = (RadioButton)this.RadioButtonGroup1[i];
+                RadioButton radioButton2 = (RadioButton)this.RadioButtonGroup2[i];
+                // The song is found again by stripping the name prefix. This relies on MusicName
+                // being unique in MusicList.
+                string text = radioButton1.Name.Replace("RadioButton1", "");
+                bool flag = false;
+                for (int j = 0; j < this.form1.MusicList.Count; j++)
+                {
+                    Music music = (Music)this.form1.MusicList[j];
+                    if (music.MusicName == text)
+                    {
+                        // If neither button is checked, the stored preference is kept.
+                        if (radioButton1.Checked)
+                        {
+                            music.MultiCalcModeUseZimu = true;
+                        }
+                        else if (radioButton2.Checked)
+                        {
+                            music.MultiCalcModeUseZimu = false;
+                        }
+                        flag = true;
+                        break;
+                    }
+                }
+                if (!flag)
+                {
+                    MessageBox.Show("找不到歌曲：" + text, "错误", MessageBoxButtons.OK);
+                }
+            }
+            for (int i = 0; i < this.CheckButtonGroup.Count; i++)
+            {
+                CheckBox box = (CheckBox)this.CheckButtonGroup[i];
+                string text2 = box.Name.Replace("CheckBox", "");
+                for (int k = 0; k < this.form1.MusicList.Count; k++)
+                {
+                    Music music2 = (Music)this.form1.MusicList[k];
+                    // Contains matches the base song and its "（SP）" variant, so both get the same
+                    // CalcSP. Any other song whose name contains this text is also affected.
+                    if (music2.MusicName.Contains(text2))
+                    {
+                        if (box.Checked)
+                        {
+                            music2.CalcSP = true;
+                        }
+                        else
+                        {
+                            music2.CalcSP = false;
+                        }
+                    }
+                }
+            }
+            // Saves before closing. Closing the window any other way discards every change.
+            this.form1.SaveUserData();
+            this.Close();
+        }
+
+        private void button4_Click(object sender, EventArgs e)
+        {
+            for (int i = 0; i < this.CheckButtonGroup.Count; i++)
+            {
+                ((CheckBox)this.CheckButtonGroup[i]).Checked = true;
+            }
+        }
+
+        private void button5_Click(object sender, EventArgs e)
+        {
+            for (int i = 0; i < this.CheckButtonGroup.Count; i++)
+            {
+                ((CheckBox)this.CheckButtonGroup[i]).Checked = false;
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (this.components != null))
+            {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void FormCalcModeSelector_Load(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Rows are built on Shown, not in the constructor, so form1's lists are read when the
+        /// window opens. Calling this twice would add duplicate group boxes.
+        /// </summary>
+        private void FormCalcModeSelector_Shown(object sender, EventArgs e)
+        {
+            this.initUI();
+        }
+
+        private void InitializeComponent()
+        {
+            this.panel1 = new Panel();
+            this.button3 = new Button();
+            this.button2 = new Button();
+            this.button1 = new Button();
+            this.button4 = new Button();
+            this.button5 = new Button();
+            this.panel1.SuspendLayout();
+            base.SuspendLayout();
+            this.panel1.AutoScroll = true;
+            this.panel1.Controls.Add(this.button5);
+            this.panel1.Controls.Add(this.button4);
+            this.panel1.Controls.Add(this.button3);
+            this.panel1.Controls.Add(this.button2);
+            this.panel1.Controls.Add(this.button1);
+            this.panel1.Dock = DockStyle.Fill;
+            this.panel1.Location = new Point(0, 0);
+            this.panel1.Name = "panel1";
+            this.panel1.Size = new Size(0x442, 0x260);
+            this.panel1.TabIndex = 0;
+            this.button3.Location = new Point(0x274, 12);
+            this.button3.Name = "button3";
+            this.button3.Size = new Size(100, 0x17);
+            this.button3.TabIndex = 3;
+            this.button3.Text = "保存并返回";
+            this.button3.UseVisualStyleBackColor = true;
+            this.button3.Click += new EventHandler(this.button3_Click);
+            this.button2.Location = new Point(0xa3, 12);
+            this.button2.Name = "button2";
+            this.button2.Size = new Size(0x91, 0x17);
+            this.button2.TabIndex = 2;
+            this.button2.Text = "优先使用小桃的计算";
+            this.button2.UseVisualStyleBackColor = true;
+            this.button2.Click += new EventHandler(this.button2_Click);
+            this.button1.Location = new Point(12, 12);
+            this.button1.Name = "button1";
+            this.button1.Size = new Size(0x91, 0x17);
+            this.button1.TabIndex = 1;
+            this.button1.Text = "优先使用字母的计算";
+            this.button1.UseVisualStyleBackColor = true;
+            this.button1.Click += new EventHandler(this.button1_Click);
+            this.button4.Location = new Point(0x169, 12);
+            this.button4.Name = "button4";
+            this.button4.Size = new Size(0x71, 0x17);
+            this.button4.TabIndex = 4;
+            this.button4.Text = "启用所有SP难度";
+            this.button4.UseVisualStyleBackColor = true;
+            this.button4.Click += new EventHandler(this.button4_Click);
+            this.button5.Location = new Point(480, 12);
+            this.button5.Name = "button5";
+            this.button5.Size = new Size(0x71, 0x17);
+            this.button5.TabIndex = 5;
+            this.button5.Text = "禁用所有SP难度";
+            this.button5.UseVisualStyleBackColor = true;
+            this.button5.Click += new EventHandler(this.button5_Click);
+            base.AutoScaleDimensions = new SizeF(6f, 12f);
+            base.AutoScaleMode = AutoScaleMode.Font;
+            base.ClientSize = new Size(0x442, 0x260);
+            base.Controls.Add(this.panel1);
+            base.Name = "FormCalcModeSelector";
+            this.Text = "歌曲计算模式选择";
+            base.Load += new EventHandler(this.FormCalcModeSelector_Load);
+            base.Shown += new EventHandler(this.FormCalcModeSelector_Shown);
+            this.panel1.ResumeLayout(false);
+            base.ResumeLayout(false);
+        }
+
+        public void initUI()
+        {
+            for (int i = 0; i < this.form1.IdolGroupList.Count; i++)
+            {
+                IdolGroup group = (IdolGroup)this.form1.IdolGroupList[i];
+                this.AddGroupPanel(group);
+            }
+            // An extra pseudo-group, "合唱", is always appended last. It collects songs whose Group1
+            // holds that name.
+            IdolGroup group2 = new IdolGroup();
+            group2.GroupName = "合唱";
+            this.AddGroupPanel(group2);
+        }
+    }
+}
