@@ -267,13 +267,13 @@ namespace ES
             // efLT_short_cut
             // 
             this.efLT_short_cut.BackColor = System.Drawing.Color.Transparent;
-            this.efLT_short_cut.EFArrange = EF.ArrangeMode.VERTICAL;
+            this.efLT_short_cut.EFArrange = EF.ArrangeMode.Vertical;
             this.efLT_short_cut.EFCname = "";
             this.efLT_short_cut.EFEname = null;
             this.efLT_short_cut.EFEnterText = "";
             this.efLT_short_cut.EFLeaveExpression = ".*";
             this.efLT_short_cut.EFLen = 10;
-            this.efLT_short_cut.EFType = EF.ValueType.ALL;
+            this.efLT_short_cut.EFType = EF.ValueType.All;
             this.efLT_short_cut.EFUpperCase = true;
             this.efLT_short_cut.Font = new System.Drawing.Font("Tahoma", 10.5F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.efLT_short_cut.Location = new System.Drawing.Point(824, 8);

@@ -1,0 +1,139 @@
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ES.Tests
+{
+    public class ScreenTests
+    {
+        static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        static string LoginCode(string userid, string key)
+        {
+            string request = "<REQUEST><LOGIN><USERID>" + userid + "</USERID><KEYVALUE>" + key + "</KEYVALUE></LOGIN></REQUEST>";
+            string reply = EI.EITuxedo.CallService("eslogin", request);
+            return reply.Substring(reply.IndexOf("<RETURNCODE>") + 12, reply.IndexOf("</RETURNCODE>") - reply.IndexOf("<RETURNCODE>") - 12);
+        }
+
+        [Fact]
+        public void LoginWithAValidUserLogsIn()
+        {
+            TestServer.Start();
+            ESCommon.es_login = false;
+            EF.EF_Args.common_parameter_10 = "";
+            ESLogin login = new ESLogin();
+            login.ESCheckUserPasswd("admin", "Abc135");
+
+            Assert.True(ESCommon.es_login);
+            Assert.Equal("admin", ESCommon.es_userid);
+            Assert.Equal("admin", ESCommon.loginresult);
+            Assert.Equal("系统管理员", ESCommon.es_username);
+            // One account is taken without asking.
+            Assert.Equal("示例企业", EF.EF_Args.common_parameter_10);
+            ESCommon.es_login = false;
+        }
+
+        [Fact]
+        public void AccountChoiceListsTheAccountsAndKeepsTheChosenOne()
+        {
+            ESChoiceZT choice = new ESChoiceZT();
+            choice.char_zt_info = "示例企业|电厂";
+            choice.Show();
+            ComboBox accounts = Find<ComboBox>(choice, "efComboBox1");
+            Assert.Equal(new object[] { "示例企业", "电厂" }, new System.Collections.ArrayList(accounts.Items).ToArray());
+            Assert.Equal(0, accounts.SelectedIndex);
+
+            accounts.SelectedIndex = 1;
+            Find<Button>(choice, "efButtonOK").PerformClick();
+            Assert.Equal("电厂", EF.EF_Args.common_parameter_10);
+            Assert.False(choice.Visible);
+        }
+
+        [Fact]
+        public void NewPasswordIsStoredOnTheServer()
+        {
+            TestServer.Start();
+            ESCommon.es_userid = "olduser";
+            ESNewPass form = new ESNewPass();
+            form.Show();
+            Find<EF.EFLabelText>(form, "efLabelTextPass1").EFEnterText = "New579";
+            Find<EF.EFLabelText>(form, "efLabelTextPass2").EFEnterText = "New579";
+            Find<Button>(form, "efButtonLogin").PerformClick();
+
+            Assert.False(form.Visible);
+            Assert.Equal("New579", ESCommon.es_key);
+            Assert.Equal("0", LoginCode("olduser", "New579"));
+        }
+
+        [Fact]
+        public void FrontShowBuildsTreeMenuAndListFromTheMenu()
+        {
+            TestFolder.Enter();
+            TestServer.Start();
+            ESCommon.es_offline = false;
+            ESCommon.loginresult = "admin";
+            Form host = new Form();
+            ESFrontShow front = new ESFrontShow();
+            host.Controls.Add(front);
+            host.Show();
+
+            TreeView tree = Find<TreeView>(front, "TreeMain");
+            Assert.Equal(4, tree.Nodes.Count);
+            Assert.Equal("我的收藏", tree.SelectedNode.Text);
+            Assert.Equal("设定Fever", tree.Nodes[0].Nodes[0].Text);
+            Assert.Equal("修改密码", tree.Nodes[1].Nodes[0].Nodes[0].Text);
+            // Access codes other than 5 are greyed.
+            Assert.Equal(System.Drawing.Color.Gray, tree.Nodes[3].ForeColor);
+            Assert.Equal(System.Drawing.Color.Gray, tree.Nodes[1].Nodes[0].Nodes[1].ForeColor);
+
+            C1.Win.C1Command.C1MainMenu menu = Find<C1.Win.C1Command.C1MainMenu>(front, "c1MainMenuALL");
+            Assert.Equal(4, menu.CommandLinks.Count);
+            C1.Win.C1Command.C1CommandMenu system = (C1.Win.C1Command.C1CommandMenu)menu.CommandLinks[1].Command;
+            C1.Win.C1Command.C1CommandMenu users = (C1.Win.C1Command.C1CommandMenu)system.CommandLinks[0].Command;
+            Assert.Equal("系统管理", system.Text);
+            Assert.Equal("修改密码ESNewPass", users.CommandLinks[0].Command.Text);
+            Assert.True(users.CommandLinks[0].Command.Enabled);
+            Assert.False(users.CommandLinks[1].Command.Enabled);
+
+            ListView list = Find<ListView>(front, "ListSub");
+            Assert.Single(list.Items);
+            Assert.Equal("设定Fever", list.Items[0].Text);
+
+            tree.SelectedNode = tree.Nodes[2];
+            Assert.Equal(3, list.Items.Count);
+            Assert.Equal("计划报表", list.Items[2].Text);
+            host.Close();
+        }
+
+        [Fact]
+        public void ConfigPicksTheEnvironmentNineProjectOrTheNamedOne()
+        {
+            string work = TestFolder.Enter();
+            File.WriteAllText(Path.Combine(work, "..", "EPConfig.xml"),
+                "<Projects DEFAULTID=\"PRJB\">" +
+                "<Project PID=\"PRJA\" CNAME=\"项目A\" ADDRESS=\"//127.0.0.1:7101\" ENVIRONMENT=\"1\" />" +
+                "<Project PID=\"PRJB\" CNAME=\"项目B\" ADDRESS=\"//127.0.0.1:7102\" ENVIRONMENT=\"9\" />" +
+                "<Project PID=\"PRJC\" CNAME=\"项目C\" ADDRESS=\"//127.0.0.1:7103\" ENVIRONMENT=\"x\" />" +
+                "</Projects>");
+            ESGetXml.ReadConfigXml();
+            Assert.Equal(3, ESGetXml.project_count);
+            Assert.Equal("项目A", ESGetXml.sp_info[0].cname);
+            Assert.Equal(0, ESGetXml.sp_info[2].environment_id);
+
+            ESGetXml.ChangeWSANDDR("", "");
+            Assert.Equal("//127.0.0.1:7102", System.Environment.GetEnvironmentVariable("WSNADDR"));
+            Assert.Equal("//127.0.0.1:7102", EF.EF_Args.epWsnAddress);
+
+            ESGetXml.ChangeWSANDDR("", "prja");
+            Assert.Equal("//127.0.0.1:7101", System.Environment.GetEnvironmentVariable("WSNADDR"));
+
+            // An unknown source or target leaves the address as it was.
+            ESGetXml.ChangeWSANDDR("NOSUCH", "");
+            ESGetXml.ChangeWSANDDR("", "NOSUCH");
+            Assert.Equal("//127.0.0.1:7101", System.Environment.GetEnvironmentVariable("WSNADDR"));
+        }
+    }
+}
