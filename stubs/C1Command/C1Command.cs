@@ -295,6 +295,8 @@ namespace C1.Win.C1Command
         {
             strip.Dock = DockStyle.Fill;
             strip.GripStyle = ToolStripGripStyle.Hidden;
+            strip.CanOverflow = false;
+            strip.Padding = Padding.Empty;
             strip.BackColor = Color.Transparent;
             SetStyle(ControlStyles.SupportsTransparentBackColor, true);
             Controls.Add(strip);
@@ -311,6 +313,7 @@ namespace C1.Win.C1Command
                 button.Name = command.Name;
                 button.Tag = command;
                 button.AutoSize = false;
+                button.Margin = Padding.Empty;
                 button.Width = ButtonWidth;
                 button.Height = Math.Max(MinButtonSize, Height);
                 button.TextImageRelation = TextImageRelation.ImageAboveText;

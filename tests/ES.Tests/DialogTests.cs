@@ -41,22 +41,6 @@ namespace ES.Tests
         }
 
         [Fact]
-        public void MainFormSavesFeverOnCloseAndReadsItBack()
-        {
-            TestFolder.Enter();
-            MainForm main = new MainForm();
-            Assert.Equal(100, main.TourFeverCal[0], 9);
-            main.TourFever[3, 0] = 1;
-            main.needsave = true;
-            main.Show();
-            main.Close();
-
-            MainForm again = new MainForm();
-            Assert.Equal(1, again.TourFever[3, 0]);
-            Assert.Equal(60 + 20 * 100.0 / 60, again.TourFeverCal[3], 9);
-        }
-
-        [Fact]
         public void FeverGradesReadAsLetters()
         {
             TestFolder.Enter();

@@ -18,9 +18,22 @@ namespace ES.Tests
             string root = Path.Combine(Path.GetTempPath(), "es-tests-" + Guid.NewGuid().ToString("N"));
             string work = Path.Combine(root, "bin");
             Directory.CreateDirectory(work);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MusicData.xml"), Path.Combine(work, "MusicData.xml"));
+            foreach (string file in new string[] { "MusicData.xml", "ESResource.resources" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(work, file));
+            }
             Directory.SetCurrentDirectory(work);
             return work;
+        }
+
+        /// <summary>
+        /// The server settings, one level above the working folder, with one project on this
+        /// machine's port.
+        /// </summary>
+        public static void WriteConfig(int port)
+        {
+            File.WriteAllText(Path.Combine("..", "EPConfig.xml"),
+                "<Projects><Project PID=\"ESTEST\" CNAME=\"测试系统\" ADDRESS=\"//127.0.0.1:" + port + "\" ENVIRONMENT=\"9\" /></Projects>");
         }
     }
 }

@@ -879,10 +879,13 @@ namespace ES
             try
             {
                 childNode = InsertTreeNode(es_node);
-                // The hash entry is added only after the node is placed in the tree. If the parent
-                // is absent, or the name is a duplicate, the exception is swallowed. The item is
-                // then missing from the tree, but it is still passed to the menu builders below.
+                // The hash entries are added only after the node is placed in the tree. If the
+                // parent is absent, or the name is a duplicate, the exception is swallowed. The
+                // item is then missing from the tree, but it is still passed to the menu builders
+                // below. system_node_hash finds a node by its path for the toolbar, the shortcut
+                // box and ESHideShowForm.
                 tree_node_hash.Add(es_node.name, childNode);
+                system_node_hash.Add(es_node.path, es_node);
             }
             catch (Exception e1)
             { }

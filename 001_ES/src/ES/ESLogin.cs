@@ -536,6 +536,8 @@ public class ESLogin : System.Windows.Forms.Form
 						MessageBox.Show("登陆失败! 系统内存错误 ", "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						break;
 					case "20003":
+						// ESNewPass changes the password of ESCommon.es_userid.
+						ESCommon.es_userid = user_name;
 						ESCommon.es_comment = "登陆的用户过期,强制修改密码";
 						ESNewPass es_fpasswdg = new ESNewPass();
 						es_fpasswdg.ShowDialog();

@@ -9,8 +9,10 @@ using System.Xml;
 namespace ES
 {
     /// <summary>
-    /// The program's main window. It holds the songs, the idol groups and the fever grades that
-    /// FormFever and FormCalcModeSelector read and write.
+    /// The program's main window. At the start it reads the server settings and shows the login;
+    /// after a login it shows the menu shell (ESFrontShow) and opens the forms the menu names. It
+    /// holds the songs, the idol groups and the fever grades that FormFever and
+    /// FormCalcModeSelector read and write.
     /// </summary>
     public class MainForm : System.Windows.Forms.Form
     {
@@ -37,6 +39,7 @@ namespace ES
         public double[] TourFeverCal = new double[30];
         public bool needsave = false;
 
+        private ES.ESFrontShow esFrontShow1;
         private System.ComponentModel.IContainer components = null;
 
         public MainForm()
@@ -59,7 +62,17 @@ namespace ES
         #region Windows Form Designer generated code
         private void InitializeComponent()
         {
+            this.esFrontShow1 = new ES.ESFrontShow();
             this.SuspendLayout();
+            // 
+            // esFrontShow1
+            // 
+            this.esFrontShow1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.esFrontShow1.Location = new System.Drawing.Point(0, 0);
+            this.esFrontShow1.Name = "esFrontShow1";
+            this.esFrontShow1.Size = new System.Drawing.Size(1014, 698);
+            this.esFrontShow1.TabIndex = 0;
+            this.esFrontShow1.CallForm += new ES.ESFrontShow.FrameEventHandler(this.esFrontShow1_CallForm);
             // 
             // MainForm
             // 
@@ -69,9 +82,68 @@ namespace ES
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "ES";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
+            this.Load += new System.EventHandler(this.MainForm_Load);
             this.ResumeLayout(false);
         }
         #endregion
+
+        /// <summary>
+        /// Picks the server as the settings say, then logs in; the menu shell is added only after a
+        /// login, because it loads the menu of the user who logged in. Without a login the program
+        /// ends.
+        /// </summary>
+        private void MainForm_Load(object sender, System.EventArgs e)
+        {
+            ESGetXml.ReadConfigXml();
+            ESGetXml.ChangeWSANDDR("", "");
+            for (int i = 0; i < ESGetXml.project_count; i++)
+            {
+                // The project ChangeWSANDDR("", "") picks: the first whose ENVIRONMENT is 9.
+                if (ESGetXml.sp_info[i].environment_id == 9)
+                {
+                    ESCommon.es_project_ename = ESGetXml.sp_info[i].ename;
+                    ESCommon.es_project_cname = ESGetXml.sp_info[i].cname;
+                    ESCommon.es_project_address = ESGetXml.sp_info[i].wsn_address;
+                    EF.EF_Args.epEname = ESGetXml.sp_info[i].ename;
+                    break;
+                }
+            }
+            ESLogin login = new ESLogin();
+            login.ShowDialog();
+            if (!ESCommon.es_login)
+            {
+                this.Close();
+                return;
+            }
+            this.Text = ESCommon.es_project_cname;
+            this.Controls.Add(this.esFrontShow1);
+        }
+
+        /// <summary>
+        /// Opens the program's form that the menu names; the names are matched in any case,
+        /// because the shortcut box turns what is typed into capitals.
+        /// </summary>
+        private bool esFrontShow1_CallForm(object sender, FrameEventArgs args)
+        {
+            System.Windows.Forms.Form form;
+            switch (args.form_name.ToUpper())
+            {
+                case "FORMFEVER":
+                    form = new FormFever(this);
+                    break;
+                case "FORMCALCMODESELECTOR":
+                    form = new FormCalcModeSelector(this);
+                    break;
+                case "ESNEWPASS":
+                    form = new ESNewPass();
+                    break;
+                default:
+                    MessageBox.Show("程序中没有窗体[" + args.form_name + "]", "提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    return false;
+            }
+            form.ShowDialog(this);
+            return true;
+        }
 
         private void LoadMusicData()
         {
