@@ -17,9 +17,14 @@ namespace ES.Tests
             return null;
         }
 
+        static RadioButton Radio(Form form, string name)
+        {
+            return ScreenTests.Find<RadioButton>(form, name);
+        }
+
         static void Click(Form form, string button)
         {
-            ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+            ScreenTests.Find<Button>(form, button).PerformClick();
         }
 
         [Fact]
@@ -90,15 +95,15 @@ namespace ES.Tests
 
             // A song with no chart cannot use the first calculation, and one with no data for the
             // second cannot use that; the stored choice gives way to the option left.
-            RadioButton empty = (RadioButton)selector.Controls.Find("RadioButton1夜曲", true)[0];
+            RadioButton empty = Radio(selector, "RadioButton1夜曲");
             Assert.False(empty.Enabled);
             Assert.Equal("使用字母的计算(本曲无数据)", empty.Text);
-            Assert.True(((RadioButton)selector.Controls.Find("RadioButton2夜曲", true)[0]).Checked);
-            RadioButton noLi = (RadioButton)selector.Controls.Find("RadioButton2残月", true)[0];
+            Assert.True(Radio(selector, "RadioButton2夜曲").Checked);
+            RadioButton noLi = Radio(selector, "RadioButton2残月");
             Assert.False(noLi.Enabled);
-            Assert.True(((RadioButton)selector.Controls.Find("RadioButton1残月", true)[0]).Checked);
-            Assert.EndsWith("(本曲缺部分数据)", ((RadioButton)selector.Controls.Find("RadioButton2星河", true)[0]).Text);
-            Assert.EndsWith("(本曲为自动录铺)", ((RadioButton)selector.Controls.Find("RadioButton1星河", true)[0]).Text);
+            Assert.True(Radio(selector, "RadioButton1残月").Checked);
+            Assert.EndsWith("(本曲缺部分数据)", Radio(selector, "RadioButton2星河").Text);
+            Assert.EndsWith("(本曲为自动录铺)", Radio(selector, "RadioButton1星河").Text);
             selector.Close();
         }
     }

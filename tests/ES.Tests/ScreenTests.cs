@@ -6,16 +6,9 @@ namespace ES.Tests
 {
     public class ScreenTests
     {
-        static T Find<T>(Control parent, string name) where T : Control
+        internal static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true)[0];
-        }
-
-        static string LoginCode(string userid, string key)
-        {
-            string request = "<REQUEST><LOGIN><USERID>" + userid + "</USERID><KEYVALUE>" + key + "</KEYVALUE></LOGIN></REQUEST>";
-            string reply = EI.EITuxedo.CallService("eslogin", request);
-            return reply.Substring(reply.IndexOf("<RETURNCODE>") + 12, reply.IndexOf("</RETURNCODE>") - reply.IndexOf("<RETURNCODE>") - 12);
         }
 
         [Fact]
@@ -65,7 +58,7 @@ namespace ES.Tests
 
             Assert.False(form.Visible);
             Assert.Equal("New579", ESCommon.es_key);
-            Assert.Equal("0", LoginCode("olduser", "New579"));
+            Assert.Equal("0", ServiceTests.Call("eslogin", "olduser", "New579").ChildNodes[0].InnerText);
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace ES.Tests
         /// <summary>
         /// The LOGIN element of the reply to REQUEST/LOGIN, as ESLogin and ESNewPass send it.
         /// </summary>
-        static XmlNode Call(string service, string userid, string key)
+        internal static XmlNode Call(string service, string userid, string key)
         {
             string request = "<REQUEST><LOGIN><USERID>" + userid + "</USERID><KEYVALUE>" + key + "</KEYVALUE></LOGIN></REQUEST>";
             return Parse(EI.EITuxedo.CallService(service, request)).GetElementsByTagName("LOGIN")[0];

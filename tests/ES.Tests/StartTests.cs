@@ -37,7 +37,7 @@ namespace ES.Tests
 
         static T Find<T>(Control parent, string name) where T : Control
         {
-            return (T)parent.Controls.Find(name, true)[0];
+            return ScreenTests.Find<T>(parent, name);
         }
 
         /// <summary>
