@@ -29,6 +29,42 @@ namespace ES.Tests
             ESCommon.es_login = false;
         }
 
+        /// <summary>
+        /// Logs in and, on the ESNewPass window that opens, types a new password or leaves;
+        /// returns the reason the window showed.
+        /// </summary>
+        static string LoginAskingNewPassword(string userid, string key, string newKey)
+        {
+            string shown = null;
+            StartTests.WhenShown<ESNewPass>(form =>
+            {
+                shown = Find<Label>(form, "label1").Text;
+                if (newKey == null)
+                {
+                    Find<Button>(form, "efButtonExit").PerformClick();
+                    return;
+                }
+                Find<EF.EFLabelText>(form, "efLabelTextPass1").EFEnterText = newKey;
+                Find<EF.EFLabelText>(form, "efLabelTextPass2").EFEnterText = newKey;
+                Find<Button>(form, "efButtonLogin").PerformClick();
+            });
+            ESCommon.es_login = false;
+            new ESLogin().ESCheckUserPasswd(userid, key);
+            Assert.False(ESCommon.es_login);
+            return shown;
+        }
+
+        [Fact]
+        public void LoginAsksForANewPasswordWhereItMust()
+        {
+            TestServer.Start();
+            ESCommon.es_userid = null;
+            Assert.Equal("登陆的用户过期,强制修改密码", LoginAskingNewPassword("olduser", "Old246", "New579"));
+            Assert.Equal("0", ServiceTests.Call("eslogin", "olduser", "New579").ChildNodes[0].InnerText);
+            Assert.Equal("注意: 密码无效,密码和登陆的用户名相同,请修改密码!!!", LoginAskingNewPassword("guest", "guest", null));
+            Assert.Equal("登陆的用户,强制修改密码", LoginAskingNewPassword("weak", "123456", null));
+        }
+
         [Fact]
         public void AccountChoiceListsTheAccountsAndKeepsTheChosenOne()
         {

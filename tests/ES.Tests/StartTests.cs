@@ -11,7 +11,7 @@ namespace ES.Tests
         /// Acts on the first shown form of type T once the message loop (a modal dialog's, here)
         /// runs. Checks are made after the loop returns, not in here.
         /// </summary>
-        static void WhenShown<T>(Action<T> act) where T : Form
+        internal static void WhenShown<T>(Action<T> act) where T : Form
         {
             Timer timer = new Timer();
             timer.Interval = 50;
