@@ -33,7 +33,7 @@ namespace ES.Tests
         /// Logs in and, on the ESNewPass window that opens, types a new password or leaves;
         /// returns the reason the window showed.
         /// </summary>
-        static string LoginAskingNewPassword(string userid, string key, string newKey)
+        static string LoginAskingNewPassword(ESLogin login, string userid, string key, string newKey)
         {
             string shown = null;
             StartTests.WhenShown<ESNewPass>(form =>
@@ -49,7 +49,7 @@ namespace ES.Tests
                 Find<Button>(form, "efButtonLogin").PerformClick();
             });
             ESCommon.es_login = false;
-            new ESLogin().ESCheckUserPasswd(userid, key);
+            login.ESCheckUserPasswd(userid, key);
             Assert.False(ESCommon.es_login);
             return shown;
         }
@@ -59,26 +59,42 @@ namespace ES.Tests
         {
             TestServer.Start();
             ESCommon.es_userid = null;
-            Assert.Equal("登陆的用户过期,强制修改密码", LoginAskingNewPassword("olduser", "Old246", "New579"));
+            Assert.Equal("登陆的用户过期,强制修改密码", LoginAskingNewPassword(new ESLogin(), "olduser", "Old246", "New579"));
             Assert.Equal("0", ServiceTests.Call("eslogin", "olduser", "New579").ChildNodes[0].InnerText);
-            Assert.Equal("注意: 密码无效,密码和登陆的用户名相同,请修改密码!!!", LoginAskingNewPassword("guest", "guest", null));
-            Assert.Equal("登陆的用户,强制修改密码", LoginAskingNewPassword("weak", "123456", null));
+            Assert.Equal("注意: 密码无效,密码和登陆的用户名相同,请修改密码!!!", LoginAskingNewPassword(new ESLogin(), "guest", "guest", null));
+            Assert.Equal("登陆的用户,强制修改密码", LoginAskingNewPassword(new ESLogin(), "weak", "123456", null));
+
+            // "修改密码" ticked: a good login changes the password first, and the tick is cleared.
+            ESLogin login = new ESLogin();
+            CheckBox change = Find<CheckBox>(login, "checkBox1");
+            change.Checked = true;
+            Assert.Equal("登陆的用户,强制修改密码", LoginAskingNewPassword(login, "admin", "Abc135", null));
+            Assert.False(change.Checked);
         }
 
         [Fact]
-        public void AccountChoiceListsTheAccountsAndKeepsTheChosenOne()
+        public void LoginWithSeveralAccountsAsksWhichOne()
         {
-            ESChoiceZT choice = new ESChoiceZT();
-            choice.char_zt_info = "示例企业|电厂";
-            choice.Show();
-            ComboBox accounts = Find<ComboBox>(choice, "efComboBox1");
-            Assert.Equal(new object[] { "示例企业", "电厂" }, new System.Collections.ArrayList(accounts.Items).ToArray());
-            Assert.Equal(0, accounts.SelectedIndex);
+            TestServer.Start();
+            ESCommon.es_login = false;
+            EF.EF_Args.common_parameter_10 = "";
+            StartTests.WhenShown<ESChoiceZT>(choice => Find<Button>(choice, "efButtonExit").PerformClick());
+            new ESLogin().ESCheckUserPasswd("multi", "Mul468");
+            Assert.False(ESCommon.es_login);
 
-            accounts.SelectedIndex = 1;
-            Find<Button>(choice, "efButtonOK").PerformClick();
+            object[] listed = null;
+            StartTests.WhenShown<ESChoiceZT>(choice =>
+            {
+                ComboBox accounts = Find<ComboBox>(choice, "efComboBox1");
+                listed = new System.Collections.ArrayList(accounts.Items).ToArray();
+                accounts.SelectedIndex = 1;
+                Find<Button>(choice, "efButtonOK").PerformClick();
+            });
+            new ESLogin().ESCheckUserPasswd("multi", "Mul468");
+            Assert.Equal(new object[] { "示例企业", "电厂" }, listed);
+            Assert.True(ESCommon.es_login);
             Assert.Equal("电厂", EF.EF_Args.common_parameter_10);
-            Assert.False(choice.Visible);
+            ESCommon.es_login = false;
         }
 
         [Fact]
