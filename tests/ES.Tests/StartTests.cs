@@ -124,6 +124,38 @@ namespace ES.Tests
         }
 
         [Fact]
+        public void ToolbarButtonsReloadListAFolderAndOpenAForm()
+        {
+            MainForm main = StartAsAdmin();
+            ToolStrip bar = (ToolStrip)Find<C1.Win.C1Command.C1ToolBar>(main, "c1ToolBarMain").Controls[0];
+            ListView list = Find<ListView>(main, "ListSub");
+            TreeView tree = Find<TreeView>(main, "TreeMain");
+            Assert.Equal(12, bar.Items.Count);
+            Assert.Equal("帮助", bar.Items[0].Text);
+            Assert.Equal("歌曲计算模式选择FormCalcModeSelector", bar.Items[4].Text);
+            Assert.Equal("未定义", bar.Items[11].Text);
+
+            bar.Items[2].PerformClick();
+            Assert.Equal(3, list.Items.Count);
+            Assert.Equal("计划报表", list.Items[2].Text);
+
+            tree.SelectedNode = tree.Nodes[2];
+            bar.Items[1].PerformClick();
+            Assert.Equal(4, tree.Nodes.Count);
+            Assert.Equal("我的收藏", tree.SelectedNode.Text);
+
+            MainForm owner = null;
+            WhenShown<FormCalcModeSelector>(form =>
+            {
+                owner = (MainForm)typeof(FormCalcModeSelector).GetField("form1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                form.Close();
+            });
+            bar.Items[4].PerformClick();
+            Assert.Same(main, owner);
+            main.Close();
+        }
+
+        [Fact]
         public void ShortcutBoxListsAFolderByPathAndOpensAFormByName()
         {
             MainForm main = StartAsAdmin();
