@@ -137,7 +137,7 @@ namespace EF
         public string EFEname;
         public string EFLeaveExpression = ".*";
         private readonly Label caption = new Label();
-        private readonly TextBox text = new TextBox();
+        private readonly EFTextBox text = new EFTextBox();
 
         public EFLabelText()
         {
@@ -145,7 +145,7 @@ namespace EF
             caption.Dock = DockStyle.Left;
             caption.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             text.Dock = DockStyle.Fill;
-            text.KeyDown += new KeyEventHandler(text_KeyDown);
+            text.DoEnterPress += new EFTextBox.EFEnterPressEventHandler(text_DoEnterPress);
             Controls.Add(text);
             Controls.Add(caption);
         }
@@ -185,12 +185,11 @@ namespace EF
             get { return text; }
         }
 
-        private void text_KeyDown(object sender, KeyEventArgs e)
+        private void text_DoEnterPress(object sender, EventArgs e)
         {
-            if (e.KeyCode == Keys.Enter && DoEnterPress != null)
+            if (DoEnterPress != null)
             {
-                e.SuppressKeyPress = true;
-                DoEnterPress(this, EventArgs.Empty);
+                DoEnterPress(this, e);
             }
         }
     }
