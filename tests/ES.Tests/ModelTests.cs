@@ -310,6 +310,51 @@ namespace ES.Tests
         }
 
         [Fact]
+        public void BigVipCardsCountInEachRunAlone()
+        {
+            ActivityProcess p = OneDay();
+            p.isBigVIP = true;
+            p.TargetScore = 0;
+            p.CalcMain();
+            Assert.Equal(15, p.tempDoubleCard);
+            p.CalcMain();
+            Assert.Equal(15, p.tempDoubleCard);
+            Assert.Equal(0, p.DoubleCard);
+        }
+
+        [Fact]
+        public void CalcHalfMainFromTheStartMatchesCalcMain()
+        {
+            ActivityProcess p = OneDay();
+            p.isWorkPlan = true;
+            p.isClimax = true;
+            p.TargetScore = 0;
+            p.CalcMain();
+            double bp = p.tempTotalBP;
+            Assert.Equal(400 + 450 - 100, p.tempActivityPass);
+
+            p.CalcHalfMain();
+            Assert.Equal(750, p.tempActivityPass);
+            Assert.Equal(bp, p.tempTotalBP);
+        }
+
+        [Fact]
+        public void CalcHalfMainScoresOnlyTheFlatTourDaysLeft()
+        {
+            ActivityProcess p = OneDay();
+            p.isTour = true;
+            p.TourFirstPT = 1000;
+            p.TourDays = 8;
+            p.TourCurrentDay = 4;
+            p.TourCurrentScore = 500;
+            p.TargetScore = 0;
+            p.CalcHalfMain();
+
+            // Half the days are played: their 500 is in TourCurrentScore, the other half adds 500.
+            Assert.Equal(1000, p.tempSocre);
+        }
+
+        [Fact]
         public void TourWithoutStaminaBuysIt()
         {
             ActivityProcess p = OneDay();

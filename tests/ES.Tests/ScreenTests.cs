@@ -29,6 +29,31 @@ namespace ES.Tests
             ESCommon.es_login = false;
         }
 
+        [Fact]
+        public void PasswordTypedOverAFailedLoginsSelectionReplacesIt()
+        {
+            ESLogin login = new ESLogin();
+            TextBox shown = Find<TextBox>(login, "efTextBoxPassword");
+            TextBox typed = Find<TextBox>(login, "efTextBoxPassword1");
+            shown.Text = typed.Text = "";
+            System.Reflection.MethodInfo press = typeof(ESLogin).GetMethod("efTextBoxPassword_KeyPress",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            foreach (char key in "wrong1\bX")
+            {
+                press.Invoke(login, new object[] { shown, new KeyPressEventArgs(key) });
+            }
+            Assert.Equal("wrongX", typed.Text);
+
+            // A failed login selects the whole password; control keys such as Ctrl+V add nothing.
+            shown.SelectAll();
+            foreach (char key in "Abc\u0016135")
+            {
+                press.Invoke(login, new object[] { shown, new KeyPressEventArgs(key) });
+            }
+            Assert.Equal("Abc135", typed.Text);
+            Assert.Equal("******", shown.Text);
+        }
+
         /// <summary>
         /// Logs in and, on the ESNewPass window that opens, types a new password or leaves;
         /// returns the reason the window showed.

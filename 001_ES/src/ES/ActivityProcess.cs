@@ -230,9 +230,8 @@ namespace ES
                 }
                 if (isBigVIP)
                 {
-                    // This adds to the DoubleCard field itself, not the copy taken above. The copy
-                    // in tempDoubleCard does not see it during this call.
-                    DoubleCard += 15;
+                    // Each event day adds 15 cards to this run's working total.
+                    tempDoubleCard += 15;
                 }
 
                 if (i == StartDay)
@@ -711,6 +710,8 @@ namespace ES
         /// </summary>
         public void CalcHalfMain()
         {
+            // The pass count is reset before calcBP, as in CalcMain, because calcBP can add to it.
+            tempActivityPass = 0;
             calcBP();
 
             tempSocre = 0;
@@ -725,8 +726,6 @@ namespace ES
 
             tempTotalBP = tempTotalBP + BounsBP + StartBP;
             tempTotalTicket += StartTicket;
-            // The pass count is reset after calcBP in this method.
-            tempActivityPass = 0;
 
             tempTourRepeatDay0Double = 0;
             tempTourRepeatDay3Double = 0;
@@ -773,6 +772,22 @@ namespace ES
                 }
             }
 
+            // As in CalcMain, a climax non-tour event trades passes for 50 extra stamina.
+            if (isClimax && !isTour)
+            {
+                if (isBounsBP)
+                {
+                    tempTotalBP += 50;
+                    tempActivityPass -= 50;
+                }
+                else
+                {
+                    tempTotalBP += 50;
+                    tempActivityPass -= 100;
+                }
+
+            }
+
             tempTotalBP += PackageBP;
 
 
@@ -785,13 +800,14 @@ namespace ES
             {
                 if (TourFirstPT != 0)
                 {
-                    tempSocre += TourFirstPT;
-                    // Only the first-cycle days still remaining are charged, at 19 stamina and 9
-                    // cards each.
+                    // Only the first-cycle days still remaining are scored and charged, at their
+                    // share of TourFirstPT, 19 stamina and 9 cards each. The days already played
+                    // are in TourCurrentScore.
+                    tempSocre += TourFirstPT * (TourDays - TourCurrentDay) / TourDays;
                     tempTotalBP -= 19 * (TourDays - TourCurrentDay);
                     if (isTourFirstCycleUseDoubleCard)
                     {
-                        tempSocre += TourFirstPT;
+                        tempSocre += TourFirstPT * (TourDays - TourCurrentDay) / TourDays;
                         tempDoubleCard -= 9 * (TourDays - TourCurrentDay);
                     }
                 }

@@ -362,6 +362,15 @@ public class ESLogin : System.Windows.Forms.Form
             str1 = this.efTextBoxPassword.Text;
             str2 = this.efTextBoxPassword1.Text;
 
+            // The whole password selected, as a failed login leaves it, is replaced by what is typed.
+            if (str1.Length > 0 && this.efTextBoxPassword.SelectionLength == str1.Length)
+            {
+                str1 = "";
+                str2 = "";
+                this.efTextBoxPassword.Text = "";
+                this.efTextBoxPassword1.Text = "";
+            }
+
             if (e.KeyChar == (char)8)
             {
                 if (str1.Length > 0)
@@ -370,7 +379,7 @@ public class ESLogin : System.Windows.Forms.Form
                 if (str2.Length > 0)
                 { this.efTextBoxPassword1.Text = str2.Substring(0, str2.Length - 1); }
             }
-            else
+            else if (!char.IsControl(e.KeyChar))
             {
                 this.efTextBoxPassword.Text = this.efTextBoxPassword.Text + "*";
                 this.efTextBoxPassword1.Text = this.efTextBoxPassword1.Text + e.KeyChar; 
@@ -448,6 +457,7 @@ public class ESLogin : System.Windows.Forms.Form
 
 					ESNewPass es_fpasswd=new ESNewPass();
 					es_fpasswd.ShowDialog();
+					es_fpasswd.Dispose();
 					this.efTextBoxPassword1.Text =  ESCommon.es_key;
 					return ;
 				}
@@ -458,6 +468,7 @@ public class ESLogin : System.Windows.Forms.Form
 					
 					ESNewPass es_fpasswd=new ESNewPass();
 					es_fpasswd.ShowDialog();
+					es_fpasswd.Dispose();
 					this.efTextBoxPassword1.Text =  ESCommon.es_key;
 					this.checkBox1.Checked = false;
 					return;
@@ -473,6 +484,7 @@ public class ESLogin : System.Windows.Forms.Form
 					
 					ESNewPass es_fpasswd=new ESNewPass();
 					es_fpasswd.ShowDialog();
+					es_fpasswd.Dispose();
 					this.efTextBoxPassword.Text =  ESCommon.es_key;
 					this.efTextBoxPassword1.Text =  ESCommon.es_key;
 					this.checkBox1.Checked = false;
@@ -501,6 +513,7 @@ public class ESLogin : System.Windows.Forms.Form
 							ESChoiceZT  es_form_choice=new ESChoiceZT();
 							es_form_choice.char_zt_info = char_info;
 							es_form_choice.ShowDialog();
+							es_form_choice.Dispose();
 						}
 
 						if (EF.EF_Args.common_parameter_10.ToString().Trim().Length == 0)
@@ -541,6 +554,7 @@ public class ESLogin : System.Windows.Forms.Form
 						ESCommon.es_comment = "登陆的用户过期,强制修改密码";
 						ESNewPass es_fpasswdg = new ESNewPass();
 						es_fpasswdg.ShowDialog();
+						es_fpasswdg.Dispose();
 						this.efTextBoxPassword1.Text = ESCommon.es_key;
 						this.checkBox1.Checked = false;
 						break;
@@ -592,9 +606,14 @@ public class ESLogin : System.Windows.Forms.Form
 			Graphics g = this.CreateGraphics();
 			SolidBrush fillBrush =new SolidBrush(SystemColors.HotTrack);
 			Font myfont = new System.Drawing.Font("宋体",28,System.Drawing.FontStyle.Regular);
+			Pen pen = new System.Drawing.Pen(fillBrush,1);
 			g.DrawRectangle(
-				new System.Drawing.Pen(new System.Drawing.SolidBrush(SystemColors.HotTrack),1),
+				pen,
 				0, 0,this.Width-1, this.Height-1);
+			pen.Dispose();
+			myfont.Dispose();
+			fillBrush.Dispose();
+			g.Dispose();
 		}
 
 		private void efLabel_project_cname_DoubleClick(object sender, System.EventArgs e)
