@@ -660,6 +660,9 @@ namespace ES
             float manage_h = 12;
             mf = new RectangleF(manage_x, manage_y, manage_w, manage_h);
             g.DrawString("MANAGE", manage_font, manage_fb, manage_x, manage_y);            
+            manage_brush.Dispose();
+            manage_font.Dispose();
+            manage_fb.Dispose();
         }
 
         private void panelTitle_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
@@ -673,9 +676,11 @@ namespace ES
             Graphics g = e.Graphics;
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             Pen p1 = new Pen(Brushes.Gray);
-            Pen p2 = new Pen(new SolidBrush(Color.White), 2f);
+            Pen p2 = new Pen(Color.White, 2f);
             g.DrawLine(p1, break_line_x, break_line_y, break_line_x + break_line_width, break_line_y);
             g.DrawLine(p2, break_line_x, break_line_y + break_line_high, break_line_x + break_line_width, break_line_y + break_line_high);
+            p1.Dispose();
+            p2.Dispose();
             PaintManage(g);
         }
 
@@ -700,7 +705,7 @@ namespace ES
             int h = this.panelBottom.Height;
             int w = this.panelBottom.Width;
             Pen p1 = new Pen(Color.Gray, line_width - 3);
-            Pen p2 = new Pen(new SolidBrush(Color.White), line_width - 3);
+            Pen p2 = new Pen(Color.White, line_width - 3);
 
             g.DrawLine(p1, p3x, 36, p3x, p4x);
             g.DrawLine(p1, p3x, p4x, 1007, p4x);
@@ -709,6 +714,8 @@ namespace ES
             g.DrawLine(p2, 1007, p4x, 1007, 36);
             g.DrawLine(p1, p1x, p1y, p2x, p2y);
             g.DrawLine(p2, p1x - (line_width - 3), p1y, p2x - (line_width - 3), p2y);
+            p1.Dispose();
+            p2.Dispose();
         }
 
         private void panelToolBar_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
@@ -880,15 +887,17 @@ namespace ES
             {
                 childNode = InsertTreeNode(es_node);
                 // The hash entries are added only after the node is placed in the tree. If the
-                // parent is absent, or the name is a duplicate, the exception is swallowed. The
-                // item is then missing from the tree, but it is still passed to the menu builders
-                // below. system_node_hash finds a node by its path for the toolbar, the shortcut
+                // parent is absent, or the name is a duplicate, the exception is written to the
+                // console. The item is then missing from the tree, but it is still passed to the
+                // menu builders below. system_node_hash finds a node by its path for the toolbar, the shortcut
                 // box and ESHideShowForm.
                 tree_node_hash.Add(es_node.name, childNode);
                 system_node_hash.Add(es_node.path, es_node);
             }
             catch (Exception e1)
-            { }
+            {
+                Console.WriteLine(e1.ToString());
+            }
             if (es_node.fathername == "root")
             {
                 AddRootMenu(es_node);
@@ -994,14 +1003,15 @@ namespace ES
                 }
                 // The parent must already be in menuhash and must be a C1CommandMenu, which only
                 // folders create. Otherwise the cast or the null dereference throws. The catch
-                // below then silently drops this entry, after its slot has already been used.
+                // below then drops this entry, writing the exception to the console, after its
+                // slot has already been used.
                 c1Menu = (C1.Win.C1Command.C1CommandMenu)GetHashNode(menuhash, es_node.fathername);
                 c1Menu.CommandLinks.Add(c1dxLink);
                 context_menu_hash.Add(es_node.name, c1dxObj);
             }
             catch (Exception e1)
             {
-                
+                Console.WriteLine(e1.ToString());
             }
         }
 

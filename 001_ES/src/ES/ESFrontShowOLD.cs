@@ -412,7 +412,7 @@ namespace ES
                 System.Windows.Forms.MenuItem parent_menu = new System.Windows.Forms.MenuItem();
                 // The parent must have been added earlier, because the lookup is by name and a
                 // missing key returns null; the child is then dropped when the Add call throws and
-                // the catch below swallows it.
+                // the catch below writes the exception to the console.
                 parent_menu = (System.Windows.Forms.MenuItem)GetHashNode(menuhash, es_node.fathername);
                 parent_menu.MenuItems.Add(menuItem);
 
@@ -436,7 +436,7 @@ namespace ES
             }
             catch (Exception tt)
             {
-                tt.ToString();
+                Console.WriteLine(tt.ToString());
             }
         }
 
@@ -540,6 +540,7 @@ namespace ES
             // 如果是允许切换登陆用户的话，下面的每个参数赋值为空就可以了
             es_main_menu = new System.Windows.Forms.MainMenu();
             es_context_menu = new System.Windows.Forms.ContextMenu();
+            myfavorite_node_id = -1;
             tree_node_hash.Clear();
             system_node_hash.Clear();
             menuhash.Clear();
@@ -554,8 +555,7 @@ namespace ES
             InitTree(xml_parse);
             System.Console.WriteLine("完成" + System.DateTime.Now.ToString());
 
-            // The favourites index is not reset here, so after a reload without a favourites node
-            // it still points at the earlier position.
+            // InitTree sets the favourites index again, reset above, when a favourites node exists.
             if (myfavorite_node_id >= 0)
             {
                 TreeMain.SelectedNode = TreeMain.Nodes[myfavorite_node_id];
@@ -767,13 +767,13 @@ namespace ES
         {
             System.Windows.Forms.MenuItem MI = (System.Windows.Forms.MenuItem)sender;
 
-            // The screen name is the text between the first pair of parentheses in the menu text
-            // built in BuildRightMenu; e.g. "将 X(ABC) 加入收藏夹" splits to give "ABC". A description
-            // holding a parenthesis shifts the result.
+            // The screen name is the text between the last pair of parentheses in the menu text
+            // built in BuildRightMenu; e.g. "将 X(ABC) 加入收藏夹" splits to give "ABC", and so does
+            // "将 X(Y)(ABC) 加入收藏夹", where the description holds a parenthesis.
             string test = "()";
             char[] test1 = test.ToCharArray();
             string[] ss_arr = MI.Text.Split(test1);
-            string form_name_to_insert = ss_arr[1];
+            string form_name_to_insert = ss_arr[ss_arr.Length - 2];
 
             EI.EIInfo accepthomein = new EI.EIInfo();
 
@@ -849,6 +849,7 @@ namespace ES
                 Rectangle myRectangle = new Rectangle(1, 1, this.groupBoxLink.Width, this.groupBoxLink.Height);
                 System.Drawing.Drawing2D.LinearGradientBrush I_Drawback = new System.Drawing.Drawing2D.LinearGradientBrush(myRectangle, groupBoxLink.BackColor, System.Drawing.Color.FromArgb(30, 119, 211), System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
                 g.FillRectangle(I_Drawback, myRectangle);
+                I_Drawback.Dispose();
             }
             catch (System.Exception)
             {

@@ -33,6 +33,8 @@ namespace ES
             System.Drawing.Font ft = new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold);
             System.Drawing.SizeF f = new System.Drawing.SizeF();
             f = g.MeasureString(i_node.desc, ft);
+            sb.Dispose();
+            g.Dispose();
 
             EF.EFLinkLabel linkLb = new EF.EFLinkLabel();
             linkLb.Name = "efLinkLabel" + (base.Count + 1).ToString();
@@ -71,9 +73,11 @@ namespace ES
             if (base.Count > 0)
             {
                 // Takes the last link off the panel first, then drops it from the list, so both
-                // always stay the same length.
-                this.HostForm.Controls.Remove(this[base.Count - 1]);
+                // always stay the same length, and releases it.
+                LinkLabel last = this[base.Count - 1];
+                this.HostForm.Controls.Remove(last);
                 base.List.RemoveAt(base.Count - 1);
+                last.Dispose();
             }
         }
 

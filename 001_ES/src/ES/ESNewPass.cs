@@ -243,9 +243,7 @@ namespace  ES
 			 writer.Formatting = Formatting.Indented;
 			 
 			 // The user ID is the hidden field filled from ESCommon.es_userid on load.
-			 WriteQuote(writer,this.efLabelTextUserId.EFEnterText,this.efLabelTextPass1.EFEnterText);
-			 //全局变量需要赋值
-             ESCommon.es_key = this.efLabelTextPass1.EFEnterText;
+			 WriteQuote(writer,this.efLabelTextUserId.EFEnterText,tmp_password);
 			 buf1 = strWriter.ToString();
 						
 			 writer.Close();
@@ -273,7 +271,9 @@ namespace  ES
 			 // the dialog; any other code keeps it open.
 			 if(xmlnode.Item(0).ChildNodes.Item(0).InnerText=="0")
 			 {
-
+				 //全局变量需要赋值
+				 // It is set only once the server has taken the new password.
+				 ESCommon.es_key = tmp_password;
 				 this.Close();
 				 return;
 			 }

@@ -137,9 +137,8 @@ namespace ES
                     bool flag = false;
                     for (int j = 0; j < this.form1.MusicList.Count; j++)
                     {
-                        // A song has an SP variant if any listed name contains both this name and
-                        // "（SP）".
-                        if (((Music)this.form1.MusicList[j]).MusicName.Contains(music.MusicName) && ((Music)this.form1.MusicList[j]).MusicName.Contains("（SP）"))
+                        // A song has an SP variant if a listed name is this name followed by "（SP）".
+                        if (((Music)this.form1.MusicList[j]).MusicName == music.MusicName + "（SP）")
                         {
                             flag = true;
                             break;
@@ -246,9 +245,8 @@ namespace ES
                 for (int k = 0; k < this.form1.MusicList.Count; k++)
                 {
                     Music music2 = (Music)this.form1.MusicList[k];
-                    // Contains matches the base song and its "（SP）" variant, so both get the same
-                    // CalcSP. Any other song whose name contains this text is also affected.
-                    if (music2.MusicName.Contains(text2))
+                    // The base song and its "（SP）" variant get the same CalcSP.
+                    if (music2.MusicName == text2 || music2.MusicName == text2 + "（SP）")
                     {
                         if (box.Checked)
                         {

@@ -199,7 +199,7 @@ namespace ES
                     Label label = new Label
                     {
                         Parent = groupBox,
-                        Text = "歌曲" + j,
+                        Text = "歌曲" + (j + 1),
                         AutoSize = false,
                         Size = new System.Drawing.Size(40, 12),
                         Location = new System.Drawing.Point(70 + 98 * j, 17)
