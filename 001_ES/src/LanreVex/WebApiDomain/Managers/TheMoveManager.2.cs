@@ -74,8 +74,8 @@ namespace LanreVex.WebApiDomain.Managers
                 .SingleOrDefault(x => x.AcKey == acKey);
             // A document counts as the last one only if its fiscal status is "1" or it has no
             // print time yet. A printed document with any other fiscal status is treated as having
-            // no usable last document, so null is returned.
-            if (doc.AcFiscStatus != "1" && doc.AdDateTimePrint.HasValue)
+            // no usable last document, so null is returned, as it is when no row has the key.
+            if (doc == null || (doc.AcFiscStatus != "1" && doc.AdDateTimePrint.HasValue))
                 return null;
             else
                 return doc;
@@ -139,7 +139,7 @@ namespace LanreVex.WebApiDomain.Managers
 
                 var outputKey = new System.Data.SqlClient.SqlParameter("@cKey", System.Data.SqlDbType.Char, 13) { Direction = System.Data.ParameterDirection.Output };
                 cmd.Parameters.Add(outputKey);
-                var outputStatus = new System.Data.SqlClient.SqlParameter("@cStatus", System.Data.SqlDbType.VarChar) { Direction = System.Data.ParameterDirection.Output };
+                var outputStatus = new System.Data.SqlClient.SqlParameter("@cStatus", System.Data.SqlDbType.VarChar, 2) { Direction = System.Data.ParameterDirection.Output };
                 cmd.Parameters.Add(outputStatus);
                 var outputError = new System.Data.SqlClient.SqlParameter("@cError", System.Data.SqlDbType.VarChar, 1024) { Direction = System.Data.ParameterDirection.Output };
                 cmd.Parameters.Add(outputError);
@@ -186,7 +186,7 @@ namespace LanreVex.WebApiDomain.Managers
 
                 cmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@cKey", acKey));
 
-                var outputStatus = new System.Data.SqlClient.SqlParameter("@cStatus", System.Data.SqlDbType.VarChar) { Direction = System.Data.ParameterDirection.Output };
+                var outputStatus = new System.Data.SqlClient.SqlParameter("@cStatus", System.Data.SqlDbType.VarChar, 2) { Direction = System.Data.ParameterDirection.Output };
                 cmd.Parameters.Add(outputStatus);
                 var outputError = new System.Data.SqlClient.SqlParameter("@cError", System.Data.SqlDbType.VarChar, 1024) { Direction = System.Data.ParameterDirection.Output };
                 cmd.Parameters.Add(outputError);
@@ -310,7 +310,7 @@ namespace LanreVex.WebApiDomain.Managers
                 //Текст
                 cmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@acHeaderField", "acFieldSA"));
 
-                var outputStatus = new System.Data.SqlClient.SqlParameter("@cStatus", System.Data.SqlDbType.VarChar) { Direction = System.Data.ParameterDirection.Output };
+                var outputStatus = new System.Data.SqlClient.SqlParameter("@cStatus", System.Data.SqlDbType.VarChar, 2) { Direction = System.Data.ParameterDirection.Output };
                 cmd.Parameters.Add(outputStatus);
                 var outputError = new System.Data.SqlClient.SqlParameter("@cError", System.Data.SqlDbType.VarChar, 1024) { Direction = System.Data.ParameterDirection.Output };
                 cmd.Parameters.Add(outputError);

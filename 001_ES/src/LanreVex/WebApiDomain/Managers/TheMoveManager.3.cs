@@ -288,8 +288,10 @@ namespace LanreVex.WebApiDomain.Managers
             if (paymentMethods == null || !paymentMethods.Any())
                 return;
 
-            // Disposing this connection closes the context's own connection.
-            using (var conn = Context.Database.GetDbConnection())
+            // The context owns this connection, which SaveChanges above leaves closed: it is
+            // opened for the calls and closed when done, not disposed.
+            var conn = Context.Database.GetDbConnection();
+            try
             {
      
                 foreach (var paymentMethod in paymentMethods)
@@ -315,10 +317,16 @@ namespace LanreVex.WebApiDomain.Managers
                                 paymentMethodData == null
                                     ? paymentMethod.Amount
                                     : paymentMethodData.Amount));
+                            if (command.Connection.State != ConnectionState.Open)
+                                command.Connection.Open();
                             command.ExecuteNonQuery();
                         }
                     }
                 }
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 

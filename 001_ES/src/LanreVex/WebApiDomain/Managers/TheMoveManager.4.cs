@@ -71,7 +71,7 @@ namespace LanreVex.WebApiDomain.Managers
                     cmd.CommandType = CommandType.StoredProcedure;
                     cmd.Parameters.Add(new SqlParameter("@p_cKey", ackey));
                     cmd.Parameters.Add(new SqlParameter("@p_nUserId", userId));
-                    var pStatus = new SqlParameter("@p_cStatus", SqlDbType.VarChar) { Direction = ParameterDirection.Output };
+                    var pStatus = new SqlParameter("@p_cStatus", SqlDbType.VarChar, 2) { Direction = ParameterDirection.Output };
                     cmd.Parameters.Add(pStatus);
                     var pError = new SqlParameter("@p_cError", SqlDbType.VarChar, 1024) { Direction = ParameterDirection.Output };
                     cmd.Parameters.Add(pError);

@@ -246,6 +246,9 @@ namespace LanreVex.WebApiDomain.Managers
                 }
             }
 
+            // Closing ends the session's temp table, so the next call can create it again.
+            conn.Close();
+
             return result;
         }
 
@@ -428,13 +431,13 @@ namespace LanreVex.WebApiDomain.Managers
 
                 command.ExecuteNonQuery();
 
-                // The totals are read after the currency change has run, so they reflect the new
-                // currency.
+                // The totals are read after the currency change has run, in the new currency,
+                // which the move loaded above does not hold yet.
                 var docTypeSettings = Context.VPaSetDocType.FirstOrDefault(x => x.AcDocType == move.AcDocType);
                 returnValue = InvoiceSumsProceduresHelper.InvoiceGetOutSum(Context.Database.GetDbConnection(), "pHE_MoveGetOutSum76a", new MoveGetOutSumRequest
                 {
                     AcKey = move.AcKey,
-                    Currency = move.AcCurrency,
+                    Currency = data.Currency,
                     DocType = move.AcDocType,
                     RoundItem = move.AnRoundItem,
                     RoundValue = move.AnRoundValue,

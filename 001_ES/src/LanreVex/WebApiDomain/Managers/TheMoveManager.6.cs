@@ -184,11 +184,17 @@ namespace LanreVex.WebApiDomain.Managers
 
         public string GetNeighbour(string acKey, string docType, bool isPrevious)
         {
-            using (var conn = Context.Database.GetDbConnection())
+            // The context owns this connection: it is closed when done, not disposed.
+            var conn = Context.Database.GetDbConnection();
+            try
             {
                 // Looks up the adjacent key within the same document type, in the direction chosen
                 // by isPrevious.
                 return NavigationHelper.DocumentKeySelect(conn, "the_move", "acKey", acKey, "acDocType", docType, isPrevious);
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 
@@ -211,7 +217,9 @@ namespace LanreVex.WebApiDomain.Managers
             List<FiscUnfiscalizedInvoice> invoice = new List<FiscUnfiscalizedInvoice>();
             IQueryable<FiscUnfiscalizedInvoice> invoiceResult;
 
-            using (var conn = Context.Database.GetDbConnection())
+            // The context owns this connection: it is closed when done, not disposed.
+            var conn = Context.Database.GetDbConnection();
+            try
             {
                 // The create script for the temp table is fetched by name, flattened by removing
                 // newlines and tabs, and run on this connection before the procedure fills the
@@ -273,17 +281,22 @@ namespace LanreVex.WebApiDomain.Managers
                         }
                     }
 
-                    // The free-text search covers only these properties.
-                    invoiceResult = invoice.AsQueryable().Filter(data).Filter(new List<string> { "AcKey", "Workplace", "ForPay", "FiscalDevice", "DateTimePrint" }, searchValue).Sort(data).Paginate(data, takeAll: data.TakeAll);
+                    // The free-text search covers only these properties. The count and the sums
+                    // cover every match, and only the items are paged.
+                    invoiceResult = invoice.AsQueryable().Filter(data).Filter(new List<string> { "AcKey", "Workplace", "ForPay", "FiscalDevice", "DateTimePrint" }, searchValue).Sort(data);
 
                     return new PagedResultIssuedBills<FiscUnfiscalizedInvoice>
                     {
                         TotalItems = invoiceResult.Count(),
-                        Items = invoiceResult,
+                        Items = invoiceResult.Paginate(data, takeAll: data.TakeAll),
                         SumAmount = invoiceResult.Sum(s => s.Value),
                         SumAmountWithVat = invoiceResult.Sum(s => s.ForPay)
                     };
                 }
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 
@@ -297,7 +310,9 @@ namespace LanreVex.WebApiDomain.Managers
             var searchValue = SearchFilterHelper.GetSearchValue(data.Keywords);
 
             data.Keywords = data.Keywords?.Replace("-", string.Empty).Replace("%", string.Empty);
-            using (var conn = Context.Database.GetDbConnection())
+            // The context owns this connection: it is closed when done, not disposed.
+            var conn = Context.Database.GetDbConnection();
+            try
             {
                 string script = StockProceduresHelper.GetScript(conn, "ppa_temp_tables_create_text", "lHE_MoveFiscalisationFix");
                 script = script.Replace(Environment.NewLine, string.Empty).Replace("\t", string.Empty);
@@ -351,15 +366,20 @@ namespace LanreVex.WebApiDomain.Managers
                         }
                     }
 
-                    // The free-text search covers only the key, attempt count and fiscal date.
-                    fiscalFixDocumentResult = fiscalFixList.AsQueryable().Filter(data).Filter(new List<string> { "AcKey", "Attempt", "FiscalDate" }, searchValue).Sort(data).Paginate(data, takeAll: data.TakeAll);
+                    // The free-text search covers only the key, attempt count and fiscal date. The
+                    // count covers every match, and only the items are paged.
+                    fiscalFixDocumentResult = fiscalFixList.AsQueryable().Filter(data).Filter(new List<string> { "AcKey", "Attempt", "FiscalDate" }, searchValue).Sort(data);
 
                     return new PagedResultIssuedBills<FiscalFixDocument>
                     {
                         TotalItems = fiscalFixDocumentResult.Count(),
-                        Items = fiscalFixDocumentResult
+                        Items = fiscalFixDocumentResult.Paginate(data, takeAll: data.TakeAll)
                     };
                 }
+            }
+            finally
+            {
+                conn.Close();
             }
         }
         #endregion
@@ -403,7 +423,9 @@ namespace LanreVex.WebApiDomain.Managers
         public List<AdvancePaymentCancelItem> AdvancePaymentPrepareCancel(AdvancePaymentCancel data)
         {
 
-            using (var conn = Context.Database.GetDbConnection())
+            // The context owns this connection: it is closed when done, not disposed.
+            var conn = Context.Database.GetDbConnection();
+            try
             {
                 // The temp table is created, filled by the procedure and read back on this one
                 // connection. A #table belongs to the SQL Server session, so all three steps must
@@ -472,8 +494,8 @@ namespace LanreVex.WebApiDomain.Managers
                                     Marked = !reader.IsDBNull(reader.GetOrdinal("acMarked")) ? reader.GetString(reader.GetOrdinal("acMarked")) : "F",
                                     Date = reader.IsDBNull(reader.GetOrdinal("adDate")) ? (DateTime?)null : reader.GetDateTime(reader.GetOrdinal("adDate")),
                                     TotalPrice = (decimal)(!reader.IsDBNull(reader.GetOrdinal("anTotal")) ? reader.GetDouble(reader.GetOrdinal("anTotal")) : 0),
-                                    Difference = (decimal)(!reader.IsDBNull(reader.GetOrdinal("anPaid")) ? reader.GetDouble(reader.GetOrdinal("anPaid")) : 0),
-                                    Paid = (decimal)(!reader.IsDBNull(reader.GetOrdinal("anDiff")) ? reader.GetDouble(reader.GetOrdinal("anDiff")) : 0),
+                                    Difference = (decimal)(!reader.IsDBNull(reader.GetOrdinal("anDiff")) ? reader.GetDouble(reader.GetOrdinal("anDiff")) : 0),
+                                    Paid = (decimal)(!reader.IsDBNull(reader.GetOrdinal("anPaid")) ? reader.GetDouble(reader.GetOrdinal("anPaid")) : 0),
                                     CreateNewDoc = "T",
                                     Currency = !reader.IsDBNull(reader.GetOrdinal("acCurrency")) ? reader.GetString(reader.GetOrdinal("acCurrency")) : string.Empty,
                                     ForClosing = (decimal)(!reader.IsDBNull(reader.GetOrdinal("anPaid2")) ? reader.GetDouble(reader.GetOrdinal("anPaid2")) : 0)
@@ -484,6 +506,10 @@ namespace LanreVex.WebApiDomain.Managers
 
                     return advancePaymentItems;
                 }
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 

@@ -24,7 +24,9 @@ namespace LanreVex.WebApiDomain.Managers
 
             // Every step below shares one connection because the #lHE_... temp tables are per
             // session. The procedures can only see rows written earlier on the same session.
-            using (DbConnection conn = Context.Database.GetDbConnection())
+            // The context owns this connection: it is closed when done, not disposed.
+            DbConnection conn = Context.Database.GetDbConnection();
+            try
             {
 
                 #region "Ciscenje temp tables"
@@ -210,6 +212,10 @@ namespace LanreVex.WebApiDomain.Managers
 
                 #endregion
             }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         public List<PaConnectionData> DocumentsLinkWiz(MoveDocumentLinkWiz data, int userId)
@@ -219,7 +225,9 @@ namespace LanreVex.WebApiDomain.Managers
             THeMove vezniDokument = DbEntitySet.Include(i => i.THeMoveItem).Include(i => i.AcDocTypeNavigation).SingleOrDefault(x => x.AcKey == data.AcKey);
             THeMove vezaniDokument = DbEntitySet.Include(i => i.THeMoveItem).Include(i => i.AcDocTypeNavigation).SingleOrDefault(x => x.AcKey == data.ConnectAcKey);
 
-            using (DbConnection conn = Context.Database.GetDbConnection())
+            // The context owns this connection: it is closed when done, not disposed.
+            DbConnection conn = Context.Database.GetDbConnection();
+            try
             {
                 List<string> names = new List<string>
                 {
@@ -239,8 +247,9 @@ namespace LanreVex.WebApiDomain.Managers
                     string sql = string.Empty;
                     // The summary-and-internal script is used when one document has AcIsDoc "T"
                     // with AcTypeOfDoc "Z" and the other has AcIsDoc "F" with AcTypeOfDoc "M", in
-                    // either order. Every other pair uses the plain script.
+                    // either order. Every other pair, or no connected document, uses the plain script.
                     if (vezniDokument.AcDocTypeNavigation != null
+                        && vezaniDokument != null
                         && vezaniDokument.AcDocTypeNavigation != null
                         && ((vezniDokument.AcDocTypeNavigation.AcIsDoc == "T"
                                 && vezniDokument.AcDocTypeNavigation.AcTypeOfDoc == "Z"
@@ -278,9 +287,13 @@ namespace LanreVex.WebApiDomain.Managers
 
                     // Each ident passes through Convert.ToInt64, so only integers reach the IN
                     // list. A non-numeric ident throws FormatException before the update runs.
-                    // Only the chosen positions of this key pair are checked.
-                    StockProceduresHelper.ExecuteSqlQueryScript(conn,
-                        $"UPDATE #lHE_MoveCreateLinkPosLink SET acChecked = 'T' WHERE acLnkKey = '{EscapeSqlLiteral(data.ConnectAcKey)}' AND acKey = '{EscapeSqlLiteral(data.AcKey)}' AND anNo in ({string.Join(",", data.Idents.Select(i => Convert.ToInt64(i, CultureInfo.InvariantCulture)))})");
+                    // Only the chosen positions of this key pair are checked; with none chosen
+                    // there is nothing to check, and an empty IN list is not valid SQL.
+                    if (data.Idents.Any())
+                    {
+                        StockProceduresHelper.ExecuteSqlQueryScript(conn,
+                            $"UPDATE #lHE_MoveCreateLinkPosLink SET acChecked = 'T' WHERE acLnkKey = '{EscapeSqlLiteral(data.ConnectAcKey)}' AND acKey = '{EscapeSqlLiteral(data.AcKey)}' AND anNo in ({string.Join(",", data.Idents.Select(i => Convert.ToInt64(i, CultureInfo.InvariantCulture)))})");
+                    }
                 }
 
                 // pHE_DocumentsLinkWiz reads the temp tables filled above, so it has to run on the
@@ -333,6 +346,10 @@ namespace LanreVex.WebApiDomain.Managers
                     return rDataList;
                 }
             }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         /// <summary>
@@ -341,7 +358,9 @@ namespace LanreVex.WebApiDomain.Managers
         /// </summary>
         public List<MoveDocumentLinkHeaderItems> DocumentsLinkHeaderWiz(MoveDocumentLinkHeaderWiz data)
         {
-            using (DbConnection conn = Context.Database.GetDbConnection())
+            // The context owns this connection: it is closed when done, not disposed.
+            DbConnection conn = Context.Database.GetDbConnection();
+            try
             {
                 string script = StockProceduresHelper.GetScript(conn, "ppa_temp_tables_create_text", "lHE_MoveCreateLinkHeaderLink");
                 script = script.Replace(Environment.NewLine, string.Empty).Replace("\t", string.Empty);
@@ -394,6 +413,10 @@ namespace LanreVex.WebApiDomain.Managers
 
                 return rDataList;
             }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         /// <summary>
@@ -402,7 +425,9 @@ namespace LanreVex.WebApiDomain.Managers
         /// </summary>
         public List<PaConnectionData> DocumentsLinkHeaderWizCreate(MoveDocumentLinkHeaderWiz data, int userId)
         {
-            using (DbConnection conn = Context.Database.GetDbConnection())
+            // The context owns this connection: it is closed when done, not disposed.
+            DbConnection conn = Context.Database.GetDbConnection();
+            try
             {
                 string script = StockProceduresHelper.GetScript(conn, "ppa_temp_tables_create_text", "lHE_MoveCreateLinkHeaderLink");
                 script = script.Replace(Environment.NewLine, string.Empty).Replace("\t", string.Empty);
@@ -474,6 +499,10 @@ namespace LanreVex.WebApiDomain.Managers
 
                     return rDataList;
                 }
+            }
+            finally
+            {
+                conn.Close();
             }
         }
         public IEnumerable<PaLinkDoc> GetLinkedDocuments(string moveKey)

@@ -61,7 +61,9 @@ namespace LanreVex.WebApiDomain.Managers
 
 		PagedResult<ThfWOExRegOperExp> IThfWoExRegOperManager.GetWoExRegOperExpItems(WorkOrderListRequest data)
 		{
-			var items = Context.ThfWOExRegOperExp.Where(x => x.acKey == data.Key && x.anNo == int.Parse(data.No) && x.acResursID == data.ResursID).OrderByDescending(x => x.anQId);
+			var no = 0;
+			int.TryParse(data.No, out no);
+			var items = Context.ThfWOExRegOperExp.Where(x => x.acKey == data.Key && x.anNo == no && x.acResursID == data.ResursID).OrderByDescending(x => x.anQId);
 
 			return new PagedResult<ThfWOExRegOperExp>()
 			{
@@ -71,6 +73,8 @@ namespace LanreVex.WebApiDomain.Managers
 
 		ThfWOExRegOper IThfWoExRegOperManager.GetWoExRegOperActiveItem(WorkOrderListRequest data)
 		{
+			var no = 0;
+			int.TryParse(data.No, out no);
 			var item = DbEntitySet
 			.Include(x => x.ThfWoExItem)
 			.ThenInclude(x => x.ThfWoEx)
@@ -81,7 +85,7 @@ namespace LanreVex.WebApiDomain.Managers
 			.Include(x => x.ThfWoExItem)
 			.ThenInclude(x => x.ThfWoExItemWork)
 
-			.Where(x => x.acKey == data.Key && x.anNo == int.Parse(data.No) && x.acWorker == data.Worker && x.acResursID == data.ResursID  && x.acFinished == "F").OrderByDescending(x => x.adEventTime).FirstOrDefault();
+			.Where(x => x.acKey == data.Key && x.anNo == no && x.acWorker == data.Worker && x.acResursID == data.ResursID  && x.acFinished == "F").OrderByDescending(x => x.adEventTime).FirstOrDefault();
 
 			if(item == null)
 			{
@@ -90,21 +94,25 @@ namespace LanreVex.WebApiDomain.Managers
 				.Include(x => x.ThfWoEx)
 				.Include(x => x.ThfWoExItemResources)
 				.Include(x => x.ThfWoExItemWork)
-				.Where(x => x.AcKey == data.Key && x.AnNo == int.Parse(data.No)).FirstOrDefault();
+				.Where(x => x.AcKey == data.Key && x.AnNo == no).FirstOrDefault();
 
-				item = new ThfWOExRegOper()
+				// With no work order item either, null is returned.
+				if (woItem != null)
 				{
-					acKey = woItem.AcKey,
-					acKeyView = woItem.AcKeyView,
-					anNo = woItem.AnNo,
-					acIdent = woItem.AcIdent,
-					acDescr = woItem.AcDescr,
-					acUM = string.IsNullOrEmpty(woItem.AcUM) ? woItem.TheSetItemNavigation.AcUm : woItem.AcUM,
-					acResursID = data.ResursID,
-					acWorker = data.Worker,
-					acFinished = "F",
-					ThfWoExItem = woItem
-				};
+					item = new ThfWOExRegOper()
+					{
+						acKey = woItem.AcKey,
+						acKeyView = woItem.AcKeyView,
+						anNo = woItem.AnNo,
+						acIdent = woItem.AcIdent,
+						acDescr = woItem.AcDescr,
+						acUM = string.IsNullOrEmpty(woItem.AcUM) ? woItem.TheSetItemNavigation.AcUm : woItem.AcUM,
+						acResursID = data.ResursID,
+						acWorker = data.Worker,
+						acFinished = "F",
+						ThfWoExItem = woItem
+					};
+				}
 			}
 			return item;
 		}
@@ -251,7 +259,7 @@ namespace LanreVex.WebApiDomain.Managers
 
 				//select date for insert to lHF_WOExRegOperExp
 				var filter = " AND W.acWorker =  '" + EscapeSql(data.Worker) + "'" +
-							 "  AND W.acResursID = '" + EscapeSql(data.ResursID.Trim()) + "'" +
+							 "  AND W.acResursID = '" + EscapeSql((data.ResursID ?? string.Empty).Trim()) + "'" +
 							 "  AND W.acIdent = '" + EscapeSql(data.Ident) + "'" +
 							 "  AND W.acKey = '" + EscapeSql(data.AcKey) + "'" +
 							 "  AND W.anNo = " + data.AnNo.ToString() + " AND W.acExported = 'F'";
@@ -349,7 +357,7 @@ namespace LanreVex.WebApiDomain.Managers
 						WastePcs = data.WastePcs,
 						Time = data.UsedTime,
 						Worker = data.Worker,
-						ResursID = data.ResursID.Trim(),
+						ResursID = (data.ResursID ?? string.Empty).Trim(),
 						Finished = data.Finished,
 						ConfirmReceive = data.ConfirmReceive
 					};

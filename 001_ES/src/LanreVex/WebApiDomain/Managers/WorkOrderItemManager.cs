@@ -74,7 +74,8 @@ namespace LanreVex.WebApiDomain.Managers
 
 
 
-            if (item.AcOperationType.Trim() != string.Empty && item.ThfWoExItemResources != null)
+            // No row for the key and number gives null, returned as it is.
+            if (item != null && item.AcOperationType.Trim() != string.Empty && item.ThfWoExItemResources != null)
             {
                 var sumPlan = item.ThfWoExItemResources.Sum(x => x.anPlanQty);
                 var sumqty = item.ThfWoExItemResources.Sum(x => x.anQty);
