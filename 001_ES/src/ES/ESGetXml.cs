@@ -200,7 +200,7 @@ namespace ES
         /// <param name="project_name"></param>
         /// <param name="flag"></param>
         /// <returns></returns>
-        private static int GetProject(string project_name, int flag)
+        internal static int GetProject(string project_name, int flag)
         {
             
             try

@@ -96,20 +96,18 @@ namespace ES
         {
             ESGetXml.ReadConfigXml();
             ESGetXml.ChangeWSANDDR("", "");
-            for (int i = 0; i < ESGetXml.project_count; i++)
+            // The project ChangeWSANDDR("", "") picks: the first whose ENVIRONMENT is 9.
+            int i = ESGetXml.GetProject(" ", 9);
+            if (i >= 0)
             {
-                // The project ChangeWSANDDR("", "") picks: the first whose ENVIRONMENT is 9.
-                if (ESGetXml.sp_info[i].environment_id == 9)
-                {
-                    ESCommon.es_project_ename = ESGetXml.sp_info[i].ename;
-                    ESCommon.es_project_cname = ESGetXml.sp_info[i].cname;
-                    ESCommon.es_project_address = ESGetXml.sp_info[i].wsn_address;
-                    EF.EF_Args.epEname = ESGetXml.sp_info[i].ename;
-                    break;
-                }
+                ESCommon.es_project_ename = ESGetXml.sp_info[i].ename;
+                ESCommon.es_project_cname = ESGetXml.sp_info[i].cname;
+                ESCommon.es_project_address = ESGetXml.sp_info[i].wsn_address;
+                EF.EF_Args.epEname = ESGetXml.sp_info[i].ename;
             }
             ESLogin login = new ESLogin();
             login.ShowDialog();
+            login.Dispose();
             if (!ESCommon.es_login)
             {
                 this.Close();
@@ -142,6 +140,7 @@ namespace ES
                     return false;
             }
             form.ShowDialog(this);
+            form.Dispose();
             return true;
         }
 
