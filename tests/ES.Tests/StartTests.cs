@@ -147,7 +147,7 @@ namespace ES.Tests
             MainForm owner = null;
             WhenShown<FormCalcModeSelector>(form =>
             {
-                owner = (MainForm)typeof(FormCalcModeSelector).GetField("form1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                owner = (MainForm)typeof(FormCalcModeSelector).GetField("mainForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 form.Close();
             });
             bar.Items[4].PerformClick();

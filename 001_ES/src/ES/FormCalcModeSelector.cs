@@ -12,11 +12,10 @@ namespace ES
     /// </summary>
     public class FormCalcModeSelector : Form
     {
-        // Fields
         private ArrayList CheckButtonGroup = new ArrayList();
         private IContainer components = null;
         private ArrayList GroupPanel = new ArrayList();
-        private MainForm form1;
+        private MainForm mainForm;
         private Panel panel1;
         private Button button1;
         private Button button3;
@@ -30,16 +29,15 @@ namespace ES
         private ArrayList RadioButtonGroup1 = new ArrayList();
         private ArrayList RadioButtonGroup2 = new ArrayList();
 
-        // Methods
-        public FormCalcModeSelector(MainForm Form1)
+        public FormCalcModeSelector(MainForm mainForm)
         {
             this.InitializeComponent();
-            this.form1 = Form1;
+            this.mainForm = mainForm;
         }
 
         /// <summary>
         /// Stacks one group box per call below the previous one. It lists that group's non-SP songs
-        /// as rows 0x1b pixels apart.
+        /// as rows 27 pixels apart.
         /// </summary>
         public void AddGroupPanel(IdolGroup group)
         {
@@ -47,33 +45,33 @@ namespace ES
             box.Name = "GroupBox" + group.GroupName;
             box.Text = group.GroupName;
             box.Parent = this.panel1;
-            int num = 0;
-            // 0x29 leaves room for the button row at the top of panel1.
+            int rowCount = 0;
+            // The first box starts 41 pixels down, leaving room for the button row at the top of panel1.
             if (this.GroupPanel.Count == 0)
             {
-                box.Location = new Point(12, 0x29);
+                box.Location = new Point(12, 41);
             }
             else
             {
                 box.Location = new Point(12, ((GroupBox)this.GroupPanel[this.GroupPanel.Count - 1]).Location.Y + ((GroupBox)this.GroupPanel[this.GroupPanel.Count - 1]).Height + 6);
             }
-            box.Width = this.panel1.Width - 0x18;
+            box.Width = this.panel1.Width - 24;
             Panel panel = new Panel();
             panel.Parent = box;
             panel.Dock = DockStyle.Fill;
             panel.AutoScroll = true;
-            for (int i = 0; i < this.form1.MusicList.Count; i++)
+            for (int i = 0; i < this.mainForm.MusicList.Count; i++)
             {
-                Music music = (Music)this.form1.MusicList[i];
+                Music music = (Music)this.mainForm.MusicList[i];
                 // SP variants get no row of their own. They are controlled by the checkbox on the
                 // base song's row.
                 if ((music.Group1 == group.GroupName) && !music.MusicName.Contains("（SP）"))
                 {
                     Panel panel2 = new Panel();
                     panel2.Parent = panel;
-                    panel2.Height = 0x18;
+                    panel2.Height = 24;
                     panel2.Width = 950;
-                    panel2.Location = new Point(3, (num * 0x1b) + 3);
+                    panel2.Location = new Point(3, rowCount * 27 + 3);
                     Label label = new Label();
                     label.Text = music.MusicName;
                     label.AutoSize = true;
@@ -93,7 +91,7 @@ namespace ES
                     }
                     button.Name = "RadioButton1" + music.MusicName;
                     button.Parent = panel2;
-                    button.Location = new Point(0xfa, 3);
+                    button.Location = new Point(250, 3);
                     button.AutoSize = true;
                     this.RadioButtonGroup1.Add(button);
                     RadioButton button2 = new RadioButton();
@@ -109,7 +107,7 @@ namespace ES
                     }
                     button2.Name = "RadioButton2" + music.MusicName;
                     button2.Parent = panel2;
-                    button2.Location = new Point(0x226, 3);
+                    button2.Location = new Point(550, 3);
                     button2.AutoSize = true;
                     this.RadioButtonGroup2.Add(button2);
                     // The saved preference is honoured only if its option is enabled. Otherwise
@@ -134,36 +132,36 @@ namespace ES
                     {
                         button.Checked = true;
                     }
-                    bool flag = false;
-                    for (int j = 0; j < this.form1.MusicList.Count; j++)
+                    bool hasSP = false;
+                    for (int j = 0; j < this.mainForm.MusicList.Count; j++)
                     {
                         // A song has an SP variant if a listed name is this name followed by "（SP）".
-                        if (((Music)this.form1.MusicList[j]).MusicName == music.MusicName + "（SP）")
+                        if (((Music)this.mainForm.MusicList[j]).MusicName == music.MusicName + "（SP）")
                         {
-                            flag = true;
+                            hasSP = true;
                             break;
                         }
                     }
-                    if (flag)
+                    if (hasSP)
                     {
-                        CheckBox item = new CheckBox();
-                        item.Text = "本曲计算时，同时计算SP难度";
-                        item.Name = "CheckBox" + music.MusicName;
-                        item.Parent = panel2;
-                        item.Location = new Point(800, 3);
-                        item.AutoSize = true;
-                        this.CheckButtonGroup.Add(item);
+                        CheckBox spCheckBox = new CheckBox();
+                        spCheckBox.Text = "本曲计算时，同时计算SP难度";
+                        spCheckBox.Name = "CheckBox" + music.MusicName;
+                        spCheckBox.Parent = panel2;
+                        spCheckBox.Location = new Point(800, 3);
+                        spCheckBox.AutoSize = true;
+                        this.CheckButtonGroup.Add(spCheckBox);
                         if (music.CalcSP)
                         {
-                            item.Checked = true;
+                            spCheckBox.Checked = true;
                         }
                     }
-                    num++;
+                    rowCount++;
                 }
             }
             // The height fits all rows plus padding and the group box caption. With zero songs,
             // the box is still 29 pixels tall.
-            box.Height = (((num * 0x1b) + 3) + 20) + 6;
+            box.Height = rowCount * 27 + 3 + 20 + 6;
             this.GroupPanel.Add(box);
         }
 
@@ -213,12 +211,12 @@ namespace ES
                 RadioButton radioButton2 = (RadioButton)this.RadioButtonGroup2[i];
                 // The song is found again by stripping the name prefix. This relies on MusicName
                 // being unique in MusicList.
-                string text = radioButton1.Name.Replace("RadioButton1", "");
-                bool flag = false;
-                for (int j = 0; j < this.form1.MusicList.Count; j++)
+                string musicName = radioButton1.Name.Replace("RadioButton1", "");
+                bool found = false;
+                for (int j = 0; j < this.mainForm.MusicList.Count; j++)
                 {
-                    Music music = (Music)this.form1.MusicList[j];
-                    if (music.MusicName == text)
+                    Music music = (Music)this.mainForm.MusicList[j];
+                    if (music.MusicName == musicName)
                     {
                         // If neither button is checked, the stored preference is kept.
                         if (radioButton1.Checked)
@@ -229,38 +227,38 @@ namespace ES
                         {
                             music.MultiCalcModeUseZimu = false;
                         }
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!found)
                 {
-                    MessageBox.Show("找不到歌曲：" + text, "错误", MessageBoxButtons.OK);
+                    MessageBox.Show("找不到歌曲：" + musicName, "错误", MessageBoxButtons.OK);
                 }
             }
             for (int i = 0; i < this.CheckButtonGroup.Count; i++)
             {
                 CheckBox box = (CheckBox)this.CheckButtonGroup[i];
-                string text2 = box.Name.Replace("CheckBox", "");
-                for (int k = 0; k < this.form1.MusicList.Count; k++)
+                string musicName = box.Name.Replace("CheckBox", "");
+                for (int k = 0; k < this.mainForm.MusicList.Count; k++)
                 {
-                    Music music2 = (Music)this.form1.MusicList[k];
+                    Music music = (Music)this.mainForm.MusicList[k];
                     // The base song and its "（SP）" variant get the same CalcSP.
-                    if (music2.MusicName == text2 || music2.MusicName == text2 + "（SP）")
+                    if (music.MusicName == musicName || music.MusicName == musicName + "（SP）")
                     {
                         if (box.Checked)
                         {
-                            music2.CalcSP = true;
+                            music.CalcSP = true;
                         }
                         else
                         {
-                            music2.CalcSP = false;
+                            music.CalcSP = false;
                         }
                     }
                 }
             }
             // Saves before closing. Closing the window any other way discards every change.
-            this.form1.SaveUserData();
+            this.mainForm.SaveUserData();
             this.Close();
         }
 
@@ -294,7 +292,7 @@ namespace ES
         }
 
         /// <summary>
-        /// Rows are built on Shown, not in the constructor, so form1's lists are read when the
+        /// Rows are built on Shown, not in the constructor, so mainForm's lists are read when the
         /// window opens. Calling this twice would add duplicate group boxes.
         /// </summary>
         private void FormCalcModeSelector_Shown(object sender, EventArgs e)
@@ -311,7 +309,7 @@ namespace ES
             this.button4 = new Button();
             this.button5 = new Button();
             this.panel1.SuspendLayout();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.panel1.AutoScroll = true;
             this.panel1.Controls.Add(this.button5);
             this.panel1.Controls.Add(this.button4);
@@ -321,60 +319,60 @@ namespace ES
             this.panel1.Dock = DockStyle.Fill;
             this.panel1.Location = new Point(0, 0);
             this.panel1.Name = "panel1";
-            this.panel1.Size = new Size(0x442, 0x260);
+            this.panel1.Size = new Size(1090, 608);
             this.panel1.TabIndex = 0;
-            this.button3.Location = new Point(0x274, 12);
+            this.button3.Location = new Point(628, 12);
             this.button3.Name = "button3";
-            this.button3.Size = new Size(100, 0x17);
+            this.button3.Size = new Size(100, 23);
             this.button3.TabIndex = 3;
             this.button3.Text = "保存并返回";
             this.button3.UseVisualStyleBackColor = true;
             this.button3.Click += new EventHandler(this.button3_Click);
-            this.button2.Location = new Point(0xa3, 12);
+            this.button2.Location = new Point(163, 12);
             this.button2.Name = "button2";
-            this.button2.Size = new Size(0x91, 0x17);
+            this.button2.Size = new Size(145, 23);
             this.button2.TabIndex = 2;
             this.button2.Text = "优先使用小桃的计算";
             this.button2.UseVisualStyleBackColor = true;
             this.button2.Click += new EventHandler(this.button2_Click);
             this.button1.Location = new Point(12, 12);
             this.button1.Name = "button1";
-            this.button1.Size = new Size(0x91, 0x17);
+            this.button1.Size = new Size(145, 23);
             this.button1.TabIndex = 1;
             this.button1.Text = "优先使用字母的计算";
             this.button1.UseVisualStyleBackColor = true;
             this.button1.Click += new EventHandler(this.button1_Click);
-            this.button4.Location = new Point(0x169, 12);
+            this.button4.Location = new Point(361, 12);
             this.button4.Name = "button4";
-            this.button4.Size = new Size(0x71, 0x17);
+            this.button4.Size = new Size(113, 23);
             this.button4.TabIndex = 4;
             this.button4.Text = "启用所有SP难度";
             this.button4.UseVisualStyleBackColor = true;
             this.button4.Click += new EventHandler(this.button4_Click);
             this.button5.Location = new Point(480, 12);
             this.button5.Name = "button5";
-            this.button5.Size = new Size(0x71, 0x17);
+            this.button5.Size = new Size(113, 23);
             this.button5.TabIndex = 5;
             this.button5.Text = "禁用所有SP难度";
             this.button5.UseVisualStyleBackColor = true;
             this.button5.Click += new EventHandler(this.button5_Click);
-            base.AutoScaleDimensions = new SizeF(6f, 12f);
-            base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x442, 0x260);
-            base.Controls.Add(this.panel1);
-            base.Name = "FormCalcModeSelector";
+            this.AutoScaleDimensions = new SizeF(6f, 12f);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new Size(1090, 608);
+            this.Controls.Add(this.panel1);
+            this.Name = "FormCalcModeSelector";
             this.Text = "歌曲计算模式选择";
-            base.Load += new EventHandler(this.FormCalcModeSelector_Load);
-            base.Shown += new EventHandler(this.FormCalcModeSelector_Shown);
+            this.Load += new EventHandler(this.FormCalcModeSelector_Load);
+            this.Shown += new EventHandler(this.FormCalcModeSelector_Shown);
             this.panel1.ResumeLayout(false);
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         public void initUI()
         {
-            for (int i = 0; i < this.form1.IdolGroupList.Count; i++)
+            for (int i = 0; i < this.mainForm.IdolGroupList.Count; i++)
             {
-                IdolGroup group = (IdolGroup)this.form1.IdolGroupList[i];
+                IdolGroup group = (IdolGroup)this.mainForm.IdolGroupList[i];
                 this.AddGroupPanel(group);
             }
             // An extra pseudo-group, "合唱", is always appended last. It collects songs whose Group1
