@@ -111,7 +111,7 @@ namespace ES.Tests
             MainForm owner = null;
             WhenShown<FormFever>(form =>
             {
-                owner = form.form1;
+                owner = form.mainForm;
                 Find<Button>(form, "buttonPC").PerformClick();
                 Find<Button>(form, "button1").PerformClick();
             });

@@ -220,7 +220,7 @@ namespace ES
                 {
                     sum += TourFever[i, k];
                 }
-                TourFeverCal[i] = 60.0 + Convert.ToDouble(sum - 6) * 100.0 / 60.0;
+                TourFeverCal[i] = 60.0 + (sum - 6) * 100.0 / 60.0;
             }
         }
 

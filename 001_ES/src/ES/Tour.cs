@@ -84,8 +84,8 @@ namespace ES
 
     /// <summary>
     /// Dialog that edits, for each of 30 days, six grades: combo for songs 1 to 3 in slots 0 to 2,
-    /// and score for songs 1 to 3 in slots 3 to 5. Slot k of day i matches form1.TourFever[i, k],
-    /// and each per-slot list holds one control per day in day order.
+    /// and score for songs 1 to 3 in slots 3 to 5. Slot k of day i matches
+    /// mainForm.TourFever[i, k], and each per-slot list holds one control per day in day order.
     /// </summary>
     public class FormFever : Form
     {
@@ -125,7 +125,7 @@ namespace ES
 
         private ArrayList gArray = new ArrayList();
 
-        public MainForm form1;
+        public MainForm mainForm;
 
         private bool saved;
 
@@ -145,10 +145,10 @@ namespace ES
 
         private Label label1;
 
-        public FormFever(MainForm fm1)
+        public FormFever(MainForm mainForm)
         {
             InitializeComponent();
-            form1 = fm1;
+            this.mainForm = mainForm;
             initUI();
         }
 
@@ -162,10 +162,10 @@ namespace ES
         /// </summary>
         public void initUI()
         {
-            int num = 72;
-            int num2 = 6;
-            int num3 = 341;
-            int num4 = 83;
+            int top = 72;
+            int left = 6;
+            int columnWidth = 341;
+            int rowHeight = 83;
             for (int i = 0; i < 30; i++)
             {
                 GroupBox groupBox = new GroupBox();
@@ -174,9 +174,9 @@ namespace ES
                 groupBox.Size = new System.Drawing.Size(335, 77);
                 // Days 0 to 14 fill the left column and days 15 to 29 the right, each column 15
                 // boxes tall, with 83 px between rows and 341 px between columns.
-                groupBox.Location = new System.Drawing.Point(num2 + i / 15 * num3, num + i % 15 * num4);
+                groupBox.Location = new System.Drawing.Point(left + i / 15 * columnWidth, top + i % 15 * rowHeight);
                 gArray.Add(groupBox);
-                Label value = new Label
+                Label comboLabel = new Label
                 {
                     Parent = groupBox,
                     Text = "连击",
@@ -184,16 +184,16 @@ namespace ES
                     Size = new System.Drawing.Size(29, 12),
                     Location = new System.Drawing.Point(7, 34)
                 };
-                lArrayCombo.Add(value);
-                Label value2 = new Label
+                lArrayCombo.Add(comboLabel);
+                Label scoreLabel = new Label
                 {
                     Parent = groupBox,
                     Text = "得分",
                     AutoSize = false,
                     Size = new System.Drawing.Size(29, 12),
-                    Location = new System.Drawing.Point(value.Location.X, value.Location.Y + 20)
+                    Location = new System.Drawing.Point(comboLabel.Location.X, comboLabel.Location.Y + 20)
                 };
-                lArrayScore.Add(value2);
+                lArrayScore.Add(scoreLabel);
                 for (int j = 0; j < 3; j++)
                 {
                     Label label = new Label
@@ -223,44 +223,43 @@ namespace ES
                 {
                     TrackBar trackBar = new TrackBar();
                     trackBar.Parent = groupBox;
-                    TrackBar trackBar2 = trackBar;
-                    trackBar2.AutoSize = false;
-                    trackBar2.Size = new System.Drawing.Size(75, 20);
-                    trackBar2.LargeChange = 1;
-                    trackBar2.Location = new System.Drawing.Point(39 + k % 3 * 98, 32 + k / 3 * 20);
+                    trackBar.AutoSize = false;
+                    trackBar.Size = new System.Drawing.Size(75, 20);
+                    trackBar.LargeChange = 1;
+                    trackBar.Location = new System.Drawing.Point(39 + k % 3 * 98, 32 + k / 3 * 20);
                     // The scroll handler parses day and slot back out of this name, so the
                     // "TrackBar{day}_{slot}" format must stay as it is.
-                    trackBar2.Name = "TrackBar" + i + "_" + k;
+                    trackBar.Name = "TrackBar" + i + "_" + k;
                     // Maximum and Minimum are set before Value so the stored grade is checked
                     // against 1 to 6. A stored value outside that range throws here.
-                    trackBar2.Maximum = 6;
-                    trackBar2.Minimum = 1;
-                    trackBar2.Value = Convert.ToInt32(form1.TourFever[i, k]);
-                    trackBar2.TickStyle = TickStyle.None;
-                    trackBar2.Scroll += TrackBar_Scroll;
+                    trackBar.Maximum = 6;
+                    trackBar.Minimum = 1;
+                    trackBar.Value = mainForm.TourFever[i, k];
+                    trackBar.TickStyle = TickStyle.None;
+                    trackBar.Scroll += TrackBar_Scroll;
                     if (k == 0)
                     {
-                        tArrayM1C.Add(trackBar2);
+                        tArrayM1C.Add(trackBar);
                     }
                     if (k == 1)
                     {
-                        tArrayM2C.Add(trackBar2);
+                        tArrayM2C.Add(trackBar);
                     }
                     if (k == 2)
                     {
-                        tArrayM3C.Add(trackBar2);
+                        tArrayM3C.Add(trackBar);
                     }
                     if (k == 3)
                     {
-                        tArrayM1S.Add(trackBar2);
+                        tArrayM1S.Add(trackBar);
                     }
                     if (k == 4)
                     {
-                        tArrayM2S.Add(trackBar2);
+                        tArrayM2S.Add(trackBar);
                     }
                     if (k == 5)
                     {
-                        tArrayM3S.Add(trackBar2);
+                        tArrayM3S.Add(trackBar);
                     }
                 }
                 for (int l = 0; l < 6; l++)
@@ -268,7 +267,7 @@ namespace ES
                     Label label2 = new Label
                     {
                         Parent = groupBox,
-                        Text = getGradeFromTrackbar(form1.TourFever[i, l]),
+                        Text = getGradeFromTrackbar(mainForm.TourFever[i, l]),
                         AutoSize = false,
                         Size = new System.Drawing.Size(18, 12),
                         Location = new System.Drawing.Point(114 + l % 3 * 98, 34 + l / 3 * 20),
@@ -315,33 +314,33 @@ namespace ES
             string input = trackBar.Name.Replace("TrackBar", "");
             // Day index comes from the text before the underscore, slot index from the text after
             // it. For example, "TrackBar17_4" gives day 17, slot 4.
-            int num = Convert.ToInt32(input.Substring(0, input.IndexOf("_")));
-            int num2 = Convert.ToInt32(input.Substring(input.IndexOf("_") + 1));
-            if (num2 == 0)
+            int day = Convert.ToInt32(input.Substring(0, input.IndexOf("_")));
+            int slot = Convert.ToInt32(input.Substring(input.IndexOf("_") + 1));
+            if (slot == 0)
             {
-                ((Label)lArrayM1C[num]).Text = getGradeFromTrackbar(trackBar.Value);
+                ((Label)lArrayM1C[day]).Text = getGradeFromTrackbar(trackBar.Value);
             }
-            if (num2 == 1)
+            if (slot == 1)
             {
-                ((Label)lArrayM2C[num]).Text = getGradeFromTrackbar(trackBar.Value);
+                ((Label)lArrayM2C[day]).Text = getGradeFromTrackbar(trackBar.Value);
             }
-            if (num2 == 2)
+            if (slot == 2)
             {
-                ((Label)lArrayM3C[num]).Text = getGradeFromTrackbar(trackBar.Value);
+                ((Label)lArrayM3C[day]).Text = getGradeFromTrackbar(trackBar.Value);
             }
-            if (num2 == 3)
+            if (slot == 3)
             {
-                ((Label)lArrayM1S[num]).Text = getGradeFromTrackbar(trackBar.Value);
+                ((Label)lArrayM1S[day]).Text = getGradeFromTrackbar(trackBar.Value);
             }
-            if (num2 == 4)
+            if (slot == 4)
             {
-                ((Label)lArrayM2S[num]).Text = getGradeFromTrackbar(trackBar.Value);
+                ((Label)lArrayM2S[day]).Text = getGradeFromTrackbar(trackBar.Value);
             }
-            if (num2 == 5)
+            if (slot == 5)
             {
-                ((Label)lArrayM3S[num]).Text = getGradeFromTrackbar(trackBar.Value);
+                ((Label)lArrayM3S[day]).Text = getGradeFromTrackbar(trackBar.Value);
             }
-            ((GroupBox)gArray[num]).Text = "Day " + (num + 1) + "  Fever:" + Math.Round(getGroupBoxValue(num), 2) + "%";
+            ((GroupBox)gArray[day]).Text = "Day " + (day + 1) + "  Fever:" + Math.Round(getGroupBoxValue(day), 2) + "%";
         }
 
         /// <summary>
@@ -351,15 +350,14 @@ namespace ES
         /// </summary>
         public double getGroupBoxValue(int dayIndex)
         {
-            _ = gArray[dayIndex];
-            int num = 0;
-            num += ((TrackBar)tArrayM1C[dayIndex]).Value;
-            num += ((TrackBar)tArrayM2C[dayIndex]).Value;
-            num += ((TrackBar)tArrayM3C[dayIndex]).Value;
-            num += ((TrackBar)tArrayM1S[dayIndex]).Value;
-            num += ((TrackBar)tArrayM2S[dayIndex]).Value;
-            num += ((TrackBar)tArrayM3S[dayIndex]).Value;
-            return 60.0 + Convert.ToDouble(num - 6) * 100.0 / 60.0;
+            int sum = 0;
+            sum += ((TrackBar)tArrayM1C[dayIndex]).Value;
+            sum += ((TrackBar)tArrayM2C[dayIndex]).Value;
+            sum += ((TrackBar)tArrayM3C[dayIndex]).Value;
+            sum += ((TrackBar)tArrayM1S[dayIndex]).Value;
+            sum += ((TrackBar)tArrayM2S[dayIndex]).Value;
+            sum += ((TrackBar)tArrayM3S[dayIndex]).Value;
+            return 60.0 + (sum - 6) * 100.0 / 60.0;
         }
 
         /// <summary>
@@ -400,15 +398,15 @@ namespace ES
         {
             for (int i = 0; i < 30; i++)
             {
-                form1.TourFever[i, 0] = ((TrackBar)tArrayM1C[i]).Value;
-                form1.TourFever[i, 1] = ((TrackBar)tArrayM2C[i]).Value;
-                form1.TourFever[i, 2] = ((TrackBar)tArrayM3C[i]).Value;
-                form1.TourFever[i, 3] = ((TrackBar)tArrayM1S[i]).Value;
-                form1.TourFever[i, 4] = ((TrackBar)tArrayM2S[i]).Value;
-                form1.TourFever[i, 5] = ((TrackBar)tArrayM3S[i]).Value;
+                mainForm.TourFever[i, 0] = ((TrackBar)tArrayM1C[i]).Value;
+                mainForm.TourFever[i, 1] = ((TrackBar)tArrayM2C[i]).Value;
+                mainForm.TourFever[i, 2] = ((TrackBar)tArrayM3C[i]).Value;
+                mainForm.TourFever[i, 3] = ((TrackBar)tArrayM1S[i]).Value;
+                mainForm.TourFever[i, 4] = ((TrackBar)tArrayM2S[i]).Value;
+                mainForm.TourFever[i, 5] = ((TrackBar)tArrayM3S[i]).Value;
             }
-            form1.CalcTourFever();
-            form1.needsave = true;
+            mainForm.CalcTourFever();
+            mainForm.needsave = true;
             saved = true;
             Close();
         }
@@ -429,18 +427,18 @@ namespace ES
                 {
                     // On this path, the computed percentage per day is also stored in TourFeverCal
                     // alongside the raw grades.
-                    form1.TourFeverCal[i] = getGroupBoxValue(i);
-                    form1.TourFever[i, 0] = ((TrackBar)tArrayM1C[i]).Value;
-                    form1.TourFever[i, 1] = ((TrackBar)tArrayM2C[i]).Value;
-                    form1.TourFever[i, 2] = ((TrackBar)tArrayM3C[i]).Value;
-                    form1.TourFever[i, 3] = ((TrackBar)tArrayM1S[i]).Value;
-                    form1.TourFever[i, 4] = ((TrackBar)tArrayM2S[i]).Value;
-                    form1.TourFever[i, 5] = ((TrackBar)tArrayM3S[i]).Value;
+                    mainForm.TourFeverCal[i] = getGroupBoxValue(i);
+                    mainForm.TourFever[i, 0] = ((TrackBar)tArrayM1C[i]).Value;
+                    mainForm.TourFever[i, 1] = ((TrackBar)tArrayM2C[i]).Value;
+                    mainForm.TourFever[i, 2] = ((TrackBar)tArrayM3C[i]).Value;
+                    mainForm.TourFever[i, 3] = ((TrackBar)tArrayM1S[i]).Value;
+                    mainForm.TourFever[i, 4] = ((TrackBar)tArrayM2S[i]).Value;
+                    mainForm.TourFever[i, 5] = ((TrackBar)tArrayM3S[i]).Value;
                 }
-                form1.CalcTourFever();
-                form1.needsave = true;
+                mainForm.CalcTourFever();
+                mainForm.needsave = true;
             }
-            else if (dialogResult != DialogResult.No && dialogResult == DialogResult.Cancel)
+            else if (dialogResult == DialogResult.Cancel)
             {
                 e.Cancel = true;
             }
