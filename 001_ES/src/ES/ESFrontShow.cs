@@ -521,7 +521,7 @@ namespace ES
                     c1CmdCountToolBar++;
                     c1CmdLinkToolBar[c1CmdCountToolBar] = new C1.Win.C1Command.C1CommandLink();
                     c1CmdToolBar[c1CmdCountToolBar] = new C1.Win.C1Command.C1Command();
-                    c1CmdToolBar[c1CmdCountToolBar].Image = (System.Drawing.Image)((System.Drawing.Image)(ResManager.GetObject(k1)));
+                    c1CmdToolBar[c1CmdCountToolBar].Image = (System.Drawing.Image)ResManager.GetObject(k1);
                     // The name is what ToolBarItem_Click matches on: HELP, REFLASH, a
                     // system_node_hash key, or a form name that is passed straight to CallForm.
                     c1CmdToolBar[c1CmdCountToolBar].Name = kn;
@@ -914,17 +914,17 @@ namespace ES
             string path;
             int i, j;
             // Both counters advance together, so i and j are always equal here.
-            c1CmdMenuCount = (int)c1CmdMenuCount + 1;
-            i = (int)c1CmdMenuCount - 1;
-            c1CmdCount = (int)c1CmdCount + 1;
-            j = (int)c1CmdCount - 1;
+            c1CmdMenuCount = c1CmdMenuCount + 1;
+            i = c1CmdMenuCount - 1;
+            c1CmdCount = c1CmdCount + 1;
+            j = c1CmdCount - 1;
             path = es_node.path;
             path = path.Substring(path.Length - 1, 1);
 
             c1CmdLink[j] = new C1.Win.C1Command.C1CommandLink();
             c1CmdMenu[i] = new C1.Win.C1Command.C1CommandMenu();
-            c1CmdMenu[i].Name = es_node.name.ToString().Trim();
-            c1CmdMenu[i].Text = es_node.desc.ToString().Trim();
+            c1CmdMenu[i].Name = es_node.name.Trim();
+            c1CmdMenu[i].Text = es_node.desc.Trim();
             c1CmdLink[j].Command = c1CmdMenu[i];
             c1MainMenuALL.CommandLinks.Add(c1CmdLink[j]);
 
@@ -942,10 +942,10 @@ namespace ES
             C1.Win.C1Command.C1CommandLink c1dxLink;
             C1.Win.C1Command.C1CommandMenu c1Menu;
             int i, j;
-            c1CmdMenuCount = (int)c1CmdMenuCount + 1;
-            i = (int)c1CmdMenuCount - 1;
-            c1CmdCount = (int)c1CmdCount + 1;
-            j = (int)c1CmdCount - 1;
+            c1CmdMenuCount = c1CmdMenuCount + 1;
+            i = c1CmdMenuCount - 1;
+            c1CmdCount = c1CmdCount + 1;
+            j = c1CmdCount - 1;
             try
             {
                 c1CmdLink[j] = new C1.Win.C1Command.C1CommandLink();

@@ -71,7 +71,6 @@ namespace ES
         {
             #region xml解析
             int i = 0;
-            int lgq = 0;
             XmlTextReader text = null;
             string default_project_name = " ";
             try
@@ -240,11 +239,7 @@ namespace ES
         /// <param name="sto"></param>
         public static void ChangeWSANDDR(string sfrom,string sto)
         {
-            string sfrom_ename;
-            string sfrom_WSN;
-            string sto_ename;
             string sto_WSN;
-            string ew;
             int si = 0;
             // An empty source name falls back to the first environment-9 project. If no source is
             // found, the method returns before changing anything.
@@ -255,8 +250,6 @@ namespace ES
                 {
                     System.Console.WriteLine("未检测到主服务器存在，使用当前服务器！"); return;
                 }
-                sfrom_ename = ESGetXml.sp_info[si].ename;
-                sfrom_WSN = ESGetXml.sp_info[si].wsn_address;
             }
             else
             {
@@ -265,8 +258,6 @@ namespace ES
                 {
                     System.Console.WriteLine("未检测到主服务器存在，使用当前服务器！"); return;
                 }
-                sfrom_ename = ESGetXml.sp_info[si].ename;
-                sfrom_WSN = ESGetXml.sp_info[si].wsn_address;
             }
             // The target is looked up the same way. An unresolved target also leaves the address
             // unchanged, but without a console message.
@@ -278,19 +269,13 @@ namespace ES
             {
                 si = GetProject(sto, 0);
             }
-            // The source lookup only checks that a source exists; the values read from it are not
-            // used further on.
+            // The source lookup only checks that a source exists.
             if (si < 0)
             {
                 return;
             }
-            sto_ename = ESGetXml.sp_info[si].ename;
             sto_WSN = ESGetXml.sp_info[si].wsn_address;
 
-
-
-            // ew keeps the old address but is not read again.
-            ew = EF.EF_Args.epWsnAddress;
             // The shared argument and the Tuxedo WSNADDR environment value are both set to the
             // target's ADDRESS, not ADDRESS_1 to ADDRESS_4, so later client calls use the target's
             // main server address.

@@ -13,7 +13,6 @@ namespace ES
         readonly Panel HostForm;
 
         int start_x = 100;
-        int start_y = 10;
 
         int width_now = 0;
 

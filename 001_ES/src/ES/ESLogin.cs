@@ -356,28 +356,28 @@ public class ESLogin : System.Windows.Forms.Form
              return;
             }
 
-            string str1;
-            string str2;
+            string shown;
+            string typed;
 
-            str1 = this.efTextBoxPassword.Text;
-            str2 = this.efTextBoxPassword1.Text;
+            shown = this.efTextBoxPassword.Text;
+            typed = this.efTextBoxPassword1.Text;
 
             // The whole password selected, as a failed login leaves it, is replaced by what is typed.
-            if (str1.Length > 0 && this.efTextBoxPassword.SelectionLength == str1.Length)
+            if (shown.Length > 0 && this.efTextBoxPassword.SelectionLength == shown.Length)
             {
-                str1 = "";
-                str2 = "";
+                shown = "";
+                typed = "";
                 this.efTextBoxPassword.Text = "";
                 this.efTextBoxPassword1.Text = "";
             }
 
             if (e.KeyChar == (char)8)
             {
-                if (str1.Length > 0)
-                { this.efTextBoxPassword.Text = str1.Substring(0, str1.Length - 1); }
+                if (shown.Length > 0)
+                { this.efTextBoxPassword.Text = shown.Substring(0, shown.Length - 1); }
 
-                if (str2.Length > 0)
-                { this.efTextBoxPassword1.Text = str2.Substring(0, str2.Length - 1); }
+                if (typed.Length > 0)
+                { this.efTextBoxPassword1.Text = typed.Substring(0, typed.Length - 1); }
             }
             else if (!char.IsControl(e.KeyChar))
             {
@@ -405,16 +405,11 @@ public class ESLogin : System.Windows.Forms.Form
 			string xml_string;
 			string recvbuf;
 
-			string result="";
-
-			string UserName =user_name;
-
-
-			for (int i=0; i<UserName.Length; i++)
+			for (int i=0; i<user_name.Length; i++)
 			{
-				if (UserName[i]==' ')
+				if (user_name[i]==' ')
 				{
-					MessageBox.Show("用户名["+UserName+"]存在空格，请重新输入！","警告",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+					MessageBox.Show("用户名["+user_name+"]存在空格，请重新输入！","警告",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 					this.efTextBoxUserId.Focus();
 					this.efTextBoxUserId.SelectAll();
 					return;
@@ -435,7 +430,7 @@ public class ESLogin : System.Windows.Forms.Form
 				return;
 			}
 		
-			Console.WriteLine(recvbuf.ToString()); 
+			Console.WriteLine(recvbuf); 
     
 			XmlImplementation xmlDom=new XmlImplementation(); 
 			XmlDocument root=xmlDom.CreateDocument(); 
@@ -451,7 +446,7 @@ public class ESLogin : System.Windows.Forms.Form
 				ESCommon.es_userid = user_name;
 				ESCommon.es_username = nodeList.Item(0).ChildNodes.Item(1).InnerText;
 						
-				if (ESCommon.es_userid == user_passwd.ToString().Trim())
+				if (ESCommon.es_userid == user_passwd.Trim())
 				{
 					ESCommon.es_comment="注意: 密码无效,密码和登陆的用户名相同,请修改密码!!!"; 
 
@@ -500,7 +495,7 @@ public class ESLogin : System.Windows.Forms.Form
 					string []char_info1;
 					char_info="";
 					   
-					char_info = nodeList.Item(0).ChildNodes.Item(4).InnerText.ToString().Trim();
+					char_info = nodeList.Item(0).ChildNodes.Item(4).InnerText.Trim();
 					if (char_info.Length != 0 && char_info !="NO" )
 					{
 						char_info1 = char_info.Split('|');
@@ -516,7 +511,7 @@ public class ESLogin : System.Windows.Forms.Form
 							es_form_choice.Dispose();
 						}
 
-						if (EF.EF_Args.common_parameter_10.ToString().Trim().Length == 0)
+						if (EF.EF_Args.common_parameter_10.Trim().Length == 0)
 						{
 							return;
 						}

@@ -142,28 +142,26 @@ namespace ES
         public static string ESUserPasswordCheck(string user_pass)
         {
             string errString="";
-            string userpass=user_pass;
-            Regex r=new Regex("\\d");
             //小于6位
-            if(userpass.Length < 6)
+            if(user_pass.Length < 6)
             {
                 errString="用户密码不能小于6位，请重新输入！";
                 return errString;
             }
             //大于20位
-            if(userpass.Length > 20)
+            if(user_pass.Length > 20)
             {
                 errString="用户密码太长，不能超过20位，请重新输入！";
                 return errString;
             }
             //包含空格
-            if(Regex.IsMatch(userpass,@"\s"))
+            if(Regex.IsMatch(user_pass,@"\s"))
             {
                 errString="用户密码中不能有空格，请重新输入！";
                 return errString;
             }
             //包含特殊字符
-            if(Regex.IsMatch(userpass,@"\W"))
+            if(Regex.IsMatch(user_pass,@"\W"))
             {
                 errString="用户密码中不能有特殊字符，请重新输入！";
                 return errString;
@@ -173,14 +171,14 @@ namespace ES
             int ck1=0;
             int reckn=0;
             int recks=0;
-            for(int i=0;i<userpass.Length;i++)
+            for(int i=0;i<user_pass.Length;i++)
             {
                 if(i==0)
                 {
-                    ck0=userpass[i];
+                    ck0=user_pass[i];
                     continue;
                 }
-                ck1=userpass[i];
+                ck1=user_pass[i];
                 if(ck0==ck1)
                 {
                     reckn++;
@@ -194,12 +192,12 @@ namespace ES
                     ck0=ck1;
                 }
             }
-            if(reckn==userpass.Length-1)
+            if(reckn==user_pass.Length-1)
             {
                 errString="用户密码不能重复字符，请重新输入！";
                 return errString;
             }
-            if(recks==userpass.Length-1)
+            if(recks==user_pass.Length-1)
             {
                 errString="用户密码不能为连续字符，请重新输入！";
                 return errString;
