@@ -22,8 +22,6 @@ namespace LanreVex.WebApiDomain.Managers
 {
     public partial class TheMoveManager : GDPRManager<THeMove>, ITheMoveManager
     {
-        private readonly IDocumentTypeManager _documentTypeManager;
-
         #region Produkcija
 
         /// <summary>

@@ -19,8 +19,6 @@ namespace LanreVex.WebApiDomain.Managers
 {
     public partial class TheMoveManager : GDPRManager<THeMove>, ITheMoveManager, IBaseManager<THeMove>
 	{
-        private readonly IDocumentTypeManager _documentTypeManager;
-
 		// Update the posted amount in document
 		public void MoveUpdateSum(string ackey, int clerk)
 		{
