@@ -889,8 +889,8 @@ namespace ES
                 // The hash entries are added only after the node is placed in the tree. If the
                 // parent is absent, or the name is a duplicate, the exception is written to the
                 // console. The item is then missing from the tree, but it is still passed to the
-                // menu builders below. system_node_hash finds a node by its path for the toolbar, the shortcut
-                // box and ESHideShowForm.
+                // menu builders below. system_node_hash finds a node by its path for the toolbar,
+                // the shortcut box and ESHideShowForm.
                 tree_node_hash.Add(es_node.name, childNode);
                 system_node_hash.Add(es_node.path, es_node);
             }

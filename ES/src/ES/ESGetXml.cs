@@ -269,7 +269,6 @@ namespace ES
             {
                 si = GetProject(sto, 0);
             }
-            // The source lookup only checks that a source exists.
             if (si < 0)
             {
                 return;
